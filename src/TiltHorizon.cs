@@ -1,0 +1,35 @@
+using UnityEngine;
+
+public class TiltHorizon : MonoBehaviour
+{
+
+    public float smooth = 0.2f;
+    public float linearity = 0.6f;
+    public float tiltSensivity = 2f;
+
+    private Transform myTransform;
+    private float currentTilt;
+    private float tiltVelocity;
+
+    void Awake()
+    {
+        myTransform = transform;
+    }
+
+    /// <summary>
+    /// Adds a roll from the device's sideways tilt every frame, on top of the existing rotation.
+    /// </summary>
+    void LateUpdate()
+    {
+        // Skipped while the game is paused, when deltaTime is 0.
+        if (Time.deltaTime == 0) return;
+        float a = -Input.acceleration.x;
+        // Blends a squared response with a linear one. Example: a=0.5 with linearity 0.6 gives
+        // lerp(0.25, 0.5, 0.6)=0.4.
+        float b = Mathf.Lerp(a * a, Mathf.Abs(a), linearity) * Mathf.Sign(a);
+
+        currentTilt = Mathf.SmoothDamp(currentTilt, b, ref tiltVelocity, smooth);
+        // Uses the raw b; the smoothed currentTilt is not applied.
+        myTransform.rotation = myTransform.rotation * Quaternion.Euler(0f, 0f, b * tiltSensivity);
+    }
+}
