@@ -97,7 +97,7 @@ public class OrbitCamera_old : MonoBehaviour
             float v = additionalRotation.y * Mathf.Min(Time.deltaTime * 5, 1);
             additionalRotation.y -= v;
 
-            azimuthAngle += additionalRotation.x + _storedMouseDelta.x / Screen.width * rotationSpeed;
+            azimuthAngle += u + _storedMouseDelta.x / Screen.width * rotationSpeed;
             // Keeps the azimuth within -180..180, so UpdateView can use its sign to pick orbitMin
             // or orbitMax.
             while (azimuthAngle > 180)
@@ -106,7 +106,7 @@ public class OrbitCamera_old : MonoBehaviour
                 azimuthAngle += 360;
 
             tiltAngle = Mathf.Clamp(
-              tiltAngle + additionalRotation.y - _storedMouseDelta.y / Screen.height * rotationSpeed,
+              tiltAngle + v - _storedMouseDelta.y / Screen.height * rotationSpeed,
               tiltAngleMinMax.x,
               tiltAngleMinMax.y);
         }
