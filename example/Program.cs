@@ -14,6 +14,7 @@ public static class Program
         Engine.Reset("PlayerPrefs.txt");
         Engine.sceneBuilder = Scenes.Build;
         Engine.LoadScene(delegate { Scenes.Build(0); });
+        Scenes.AfterLoad();
 
         List<string> lines = new List<string>();
         string line;

@@ -1,5 +1,6 @@
 // The scenes as the editor holds them, built by the host (see Program.cs).
 using System;
+using Object = UnityEngine.Object;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -23,13 +24,102 @@ public static class Scenes
         return go;
     }
 
+    static PersistentData data;
+    static RaceAudioManager audio;
+    static AudioClip playing;
+
+    // The game's data, kept through every scene.
+    static void Data()
+    {
+        GameObject go = Make("PersistentData", null);
+        go.AddComponent<MakePeristent>();
+        data = go.AddComponent<PersistentData>();
+        data.tracks = new PersistentData.Track[] { Track("Harbour", "harbour", 1), Track("Canyon", "canyon", 2) };
+        data.tracks[1].inverseDirection = true;
+        data.guiLoadingTexture = Make("LoadingImage", null).AddComponent<UITexture>();
+        data.guiSavingTexture = Make("SavingImage", null).AddComponent<UITexture>();
+        data.guiLoadingTexture.gameObject.SetActive(false);
+        data.guiSavingTexture.gameObject.SetActive(false);
+    }
+    static PersistentData.Track Track(string name, string id, int level)
+    {
+        PersistentData.Track t = new PersistentData.Track();
+        t.name = name;
+        t.id = id;
+        t.levelIndex = level;
+        return t;
+    }
+
+    // The in-race options panel: a widget for each of OptionsManager's, on and off in pairs.
+    static OptionsManager Options(Transform ui)
+    {
+        GameObject panel = Make("OptionsPanel", ui);
+        OptionsManager options = panel.AddComponent<OptionsManager>();
+        int toggles = 0;
+        foreach (System.Reflection.FieldInfo f in typeof(OptionsManager).GetFields())
+        {
+            if (f.FieldType == typeof(UISlider))
+                f.SetValue(options, Make(f.Name, panel.transform).AddComponent<UISlider>());
+            else if (f.FieldType == typeof(UIToggle))
+            {
+                UIToggle toggle = Make(f.Name, panel.transform).AddComponent<UIToggle>();
+                toggle.group = 1 + toggles++ / 2;
+                f.SetValue(options, toggle);
+            }
+        }
+        GameObject ok = Make("OkButton", panel.transform);
+        ok.AddComponent<UIButtonMessage>().functionName = "SaveOptions";
+        ok.AddComponent<SetOkButtonOptionsMenu>();
+        return options;
+    }
+
+    // The race's sounds and a playlist of three songs in the Resources folder.
+    static void Audio(Transform ui, OptionsManager options)
+    {
+        string[] songs = { "Sunset_Drift", "Night_Run", "Harbour_Lights" };
+        for (int i = 0; i < songs.Length; i++)
+            Resources.folder[songs[i]] = AudioClip.Create(songs[i], 44100 * (3 + i), 2, 44100, false);
+        GameObject go = Make("RaceAudioManager", null);
+        go.AddComponent<AudioSource>().playOnAwake = false;
+        audio = go.AddComponent<RaceAudioManager>();
+        audio.raceCountDown = AudioClip.Create("CountDown", 44100 * 3, 1, 44100, false);
+        audio.raceStart = AudioClip.Create("Start", 44100, 1, 44100, false);
+        audio.backgroundMusics = songs;
+        audio.RandomizeBackgroundMusic = false;
+        audio.loopBackgroundMusic = true;
+        audio.backgroundMusicTitle = Make("MusicTitle", ui);
+        Make("MusicTitleLabel", audio.backgroundMusicTitle.transform).AddComponent<UILabel>();
+        Make("Speaker", audio.backgroundMusicTitle.transform).AddComponent<UISprite>().spriteName = "speaker";
+        EventDelegate.Add(options.musicVolumeSld.onChange, audio.OnSliderMusicVolumeChange);
+        EventDelegate.Add(options.soundsVolumeSld.onChange, audio.OnSliderSoundsVolumeChange);
+        UIButtonMessage cancel = Make("CancelButton", options.transform).AddComponent<UIButtonMessage>();
+        cancel.target = go;
+        cancel.functionName = "OnCancelVolumeChange";
+    }
+
+    static void Particles(string name, ParticleColorChanger.ParticleType type, Vector3 position)
+    {
+        GameObject go = Make(name, null, position);
+        go.AddComponent<ParticleSystem>();
+        ParticleColorChanger changer = go.AddComponent<ParticleColorChanger>();
+        changer.particleType = type;
+        changer.startRaceColor = Color.green;
+        changer.endRaceColor = Color.red;
+    }
+
     // A race track with its minimap, the car and its ghost, and the main camera.
     static void Race()
     {
+        if (!data) Data();
         GameObject camera = Make("MainCamera", null, new Vector3(0, 3, -6));
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>();
         camera.AddComponent<TiltHorizon>();
+        camera.AddComponent<Kino.Bloom>();
+        camera.AddComponent<Vignetting>();
+        Make("Sun", null).AddComponent<Light>();
+        Particles("StartParticles", ParticleColorChanger.ParticleType.StartRace, Vector3.zero);
+        Particles("FinishParticles", ParticleColorChanger.ParticleType.EndRace, new Vector3(0, 0, 300));
 
         GameObject track = Make("Track", null);
         GameObject topLeft = Make("TrackLocatorTopLeft", track.transform, new Vector3(-200, 0, 200));
@@ -54,9 +144,35 @@ public static class Scenes
         minimap.ghostPositionMarker = ghostMarker.transform;
         minimap.trackLocatorTopLeft = topLeft.transform;
         minimap.trackLocatorBottomRight = bottomRight.transform;
+
+        Audio(ui.transform, Options(ui.transform));
     }
 
-    public static void AfterFrame() { }
+    // What the scene shows once loaded.
+    public static void AfterLoad()
+    {
+        OptionsManager options = (OptionsManager)Object.FindObjectOfType(typeof(OptionsManager));
+        string shown = "options:";
+        foreach (System.Reflection.FieldInfo f in typeof(OptionsManager).GetFields())
+        {
+            object widget = f.GetValue(options);
+            if (widget is UISlider) shown += " " + f.Name + "=" + ((UISlider)widget).value;
+            else if (widget is UIToggle && ((UIToggle)widget).value) shown += " " + f.Name;
+        }
+        Console.WriteLine(shown);
+        foreach (ParticleSystem p in (ParticleSystem[])Object.FindObjectsOfType(typeof(ParticleSystem)))
+            Console.WriteLine(p.name + " colour " + p.startColor);
+    }
+
+    // Says when a new song starts, with the title shown.
+    public static void AfterFrame()
+    {
+        if (audio && audio.backgroundMusicSource && audio.backgroundMusicSource.clip != playing)
+        {
+            playing = audio.backgroundMusicSource.clip;
+            Console.WriteLine("frame " + Time.frameCount + ": music " + playing.name + ", title shown: " + audio.backgroundMusicTitle.GetComponentInChildren<UILabel>().text);
+        }
+    }
 
     // With no input: the car drives a curve and the ghost a straight line, a line a frame.
     public static List<string> Demo()

@@ -1,0 +1,150 @@
+using UnityEngine;
+
+public enum RaceMode
+{
+	freeRide,
+	driftRace,
+	timeAttackRace,
+}
+
+/// <summary>
+/// The game's data, kept through every scene (the object carries MakePeristent): the options, the
+/// player, the selection and the tracks, championships and vehicles.
+/// </summary>
+public class PersistentData : MonoBehaviour
+{
+	[System.Serializable]
+	public class Track
+	{
+		public string name;
+		public string id;
+		public string time;
+		public float points;
+		public int levelIndex;
+		public int levelIndexFreeVersion;
+		public bool inverseDirection;
+	}
+
+	[System.Serializable]
+	public class Championship
+	{
+		public string name;
+		public string minCupForPrevChampToUnlock;
+	}
+
+	[System.Serializable]
+	public class Customizations
+	{
+		public bool isLastSelectionBodyColor;
+	}
+
+	[System.Serializable]
+	public class Vehicle
+	{
+		public Customizations customizations = new Customizations();
+	}
+
+	[System.Serializable]
+	public class CountryDetection
+	{
+		public string countryCode = string.Empty;
+		public bool done;
+	}
+
+	// Options
+	public float steerSensivity;
+	public float difficulty;
+	public float musicVolume;
+	public float soundsVolume;
+	public bool inGameMusic;
+	public bool UnitKmh;
+	public bool leaderboardOnlineWorld;
+	public bool autoSubmitScore;
+	public bool transmissionManual;
+	public bool throttleSlider;
+	public bool autoThrottle;
+	public bool newDriftHelper;
+	public bool steerTilt;
+	public bool steerAssist;
+	public bool textureLowQuality;
+	public bool graphicEnanchements;
+	public bool antiAlias;
+	public bool slowMotionEffect;
+	public bool shadows;
+	public bool autoQuality;
+	public bool showGhost;
+	public bool transparentGhost;
+	public bool tiltHorizon;
+	public bool driftCamera;
+	public int activeCameraIndex;
+
+	// Megabytes; OptionsManager starts with full quality when the device has more than twice this.
+	public int memoryThreshold = 1024;
+	// The effects auto quality still allows.
+	public bool bloom = true;
+	public bool vignetting = true;
+	public int randomIndex;
+	public RaceMode raceMode;
+
+	// Player
+	public string playerName;
+	public string appId;
+	public int cash;
+	// Only a completed purchase makes this the paid version.
+	public bool paidVersion = false;
+	public bool testMode;
+	public bool careerMode;
+	public bool inGame;
+
+	// Selection
+	public int selectedTrack;
+	public int selectedVehicle;
+	public int selectedChampionship;
+
+	public Track[] tracks;
+	public Championship[] championships;
+	public Vehicle[] vehicles;
+	public CountryDetection countryDetection = new CountryDetection();
+
+	public UITexture guiLoadingTexture;
+	public UITexture guiSavingTexture;
+
+	// Store results, cleared by the menu once shown
+	public bool isPurchaseCompleted;
+	public bool isPurchaseEnded;
+	public bool isTransactionsRestored;
+	public bool isRestoreSuccess;
+
+	void Start()
+	{
+		// Stand-in for the geo-location service, a server the game can't have here: the country
+		// comes from this machine's region setting.
+		string region = System.Globalization.RegionInfo.CurrentRegion.TwoLetterISORegionName;
+		countryDetection.countryCode = region == "IV" ? string.Empty : region;
+		countryDetection.done = true;
+	}
+
+	public void ShowLoadingImage()
+	{
+		guiLoadingTexture.gameObject.SetActive(true);
+	}
+
+	/// <summary>
+	/// Writes the local selection into the cloud variables. An index other than -1 becomes the
+	/// selected vehicle, track or championship first. The cloud stand-in keeps the values at once,
+	/// so pushNow has nothing more to push.
+	/// </summary>
+	public void SaveLocalDataToCloud(int vehicle, int track, int championship, bool pushNow)
+	{
+		if (vehicle != -1)
+			selectedVehicle = vehicle;
+		if (track != -1)
+			selectedTrack = track;
+		if (championship != -1)
+			selectedChampionship = championship;
+
+		Trollpants.CloudOnce.CloudVariables.selectedTrack = selectedTrack;
+		Trollpants.CloudOnce.CloudVariables.selectedChampionship = selectedChampionship;
+		Trollpants.CloudOnce.CloudVariables.selectedVehicle = selectedVehicle;
+	}
+}
