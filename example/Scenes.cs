@@ -27,6 +27,7 @@ public static class Scenes
     static PersistentData data;
     static RaceAudioManager audio;
     static AudioClip playing;
+    static bool paused;
 
     // The game's data, kept through every scene.
     static void Data()
@@ -36,6 +37,7 @@ public static class Scenes
         data = go.AddComponent<PersistentData>();
         data.tracks = new PersistentData.Track[] { Track("Harbour", "harbour", 1), Track("Canyon", "canyon", 2) };
         data.tracks[1].inverseDirection = true;
+        data.vehicles = new PersistentData.Vehicle[] { new PersistentData.Vehicle(), new PersistentData.Vehicle() };
         data.guiLoadingTexture = Make("LoadingImage", null).AddComponent<UITexture>();
         data.guiSavingTexture = Make("SavingImage", null).AddComponent<UITexture>();
         data.guiLoadingTexture.gameObject.SetActive(false);
@@ -124,7 +126,7 @@ public static class Scenes
         GameObject track = Make("Track", null);
         GameObject topLeft = Make("TrackLocatorTopLeft", track.transform, new Vector3(-200, 0, 200));
         GameObject bottomRight = Make("TrackLocatorBottomRight", track.transform, new Vector3(200, 0, -200));
-        GameObject car = Make("Car", null);
+        GameObject car = Car();
         GameObject ghost = Make("Ghost", null, new Vector3(0, 0, -10));
 
         GameObject ui = Make("UI Root", null);
@@ -146,6 +148,63 @@ public static class Scenes
         minimap.trackLocatorBottomRight = bottomRight.transform;
 
         Audio(ui.transform, Options(ui.transform));
+        RaceScreen(ui.transform, car, minimap);
+    }
+
+    // The player's car with its physics, points, dashboard and controller.
+    static GameObject Car()
+    {
+        GameObject car = Make("Car", null);
+        CarDynamics dynamics = car.AddComponent<CarDynamics>();
+        dynamics.axles.frontAxle.wheels = new Wheel[] { Make("WheelFL", car.transform).AddComponent<Wheel>(), Make("WheelFR", car.transform).AddComponent<Wheel>() };
+        car.AddComponent<Drivetrain>();
+        car.AddComponent<Arcader>();
+        car.AddComponent<CarCameras>();
+        car.AddComponent<PointsManager>();
+        car.AddComponent<NGUIDashBoard>();
+        car.AddComponent<MobileCarController>();
+        return car;
+    }
+
+    static UIManager screen;
+    static bool raceShown;
+
+    // The race screen: the intro, the race UI with its dashboard, throttle slider and buttons, and
+    // the pause menu.
+    static void RaceScreen(Transform ui, GameObject car, MaskMapManager minimap)
+    {
+        RaceManager race = Make("RaceManager", null).AddComponent<RaceManager>();
+        race.playerCar = car;
+        screen = Make("UIManager", ui).AddComponent<UIManager>();
+        screen.raceManager = race;
+        screen.maskMapManager = minimap;
+        screen.introSequence = Make("IntroSequence", null).AddComponent<WellFired.USSequencer>();
+        screen.introSequence.Duration = 2f;
+        GameObject raceUI = screen.raceUI = Make("RaceUI", ui);
+        screen.pauseMenu = Make("PauseMenu", ui);
+        screen.pauseMenu.SetActive(false);
+        screen.speedLabel = Make("SpeedLabel", raceUI.transform).AddComponent<UILabel>();
+        screen.RPM_Label = Make("RPMLabel", raceUI.transform).AddComponent<UILabel>();
+        screen.gearLabel = Make("GearLabel", raceUI.transform).AddComponent<UILabel>();
+        screen.RPM_Needle = Make("RPMNeedle", raceUI.transform).transform;
+        screen.totalPointsLabel = Make("TotalPoints", raceUI.transform).AddComponent<UILabel>();
+        screen.partialPointsLabel = Make("PartialPoints", raceUI.transform).AddComponent<UILabel>();
+        screen.partialPointsLabel.gameObject.AddComponent<UISlider>();
+        screen.shiftButtons = Make("ShiftButtons", raceUI.transform);
+        screen.leftRightButtons = Make("LeftRightButtons", raceUI.transform);
+        screen.handbrakeButton = Make("HandbrakeButton", raceUI.transform);
+        screen.handbrakeRightButton = Make("HandbrakeRightButton", raceUI.transform);
+        screen.sliderControls = Make("SliderControls", raceUI.transform);
+        screen.buttonControls = Make("ButtonControls", raceUI.transform);
+        screen.throttleSlider = Make("ThrottleSlider", screen.sliderControls.transform).AddComponent<UISlider>();
+        screen.throttleSlider.value = 0;
+        screen.throttleSlider.gameObject.AddComponent<ThrottleSliderController>();
+    }
+
+    // The throttle slider as a finger would drag it.
+    public static void Throttle(float value)
+    {
+        screen.throttleSlider.value = value;
     }
 
     // What the scene shows once loaded.
@@ -164,9 +223,21 @@ public static class Scenes
             Console.WriteLine(p.name + " colour " + p.startColor);
     }
 
-    // Says when a new song starts, with the title shown.
+    // Says when a new song starts, with the title shown, when the race starts, what the options
+    // gave the car, and when the game pauses.
     public static void AfterFrame()
     {
+        if (screen && screen.introSequenceStopped && !raceShown)
+        {
+            raceShown = true;
+            MobileCarController c = (MobileCarController)screen.raceManager.playerCar.GetComponent<CarDynamics>().carController;
+            Console.WriteLine("frame " + Time.frameCount + ": race started; car controller: tilt steering " + c.useAccelerometerForSteering
+                + ", button sensitivity " + c.buttonSensitivity + ", steer time " + c.steerTime + ", assistance " + c.steerAssistance
+                + ", auto throttle " + c.autoThrottle + ", automatic " + c.GetComponent<Drivetrain>().automatic
+                + ", drift strength " + c.GetComponent<Arcader>().overallStrength + ", tires " + c.GetComponent<CarDynamics>().axles.frontAxle.wheels[0].tires);
+        }
+        if (screen && Time.timeScale == 0 && !paused) Console.WriteLine("frame " + Time.frameCount + ": paused");
+        paused = Time.timeScale == 0;
         if (audio && audio.backgroundMusicSource && audio.backgroundMusicSource.clip != playing)
         {
             playing = audio.backgroundMusicSource.clip;
@@ -178,6 +249,9 @@ public static class Scenes
     public static List<string> Demo()
     {
         List<string> lines = new List<string>();
+        lines.Add("mouse down");
+        lines.Add("run 1");
+        lines.Add("mouse up");
         lines.Add("move Car 0 0 2");
         lines.Add("turn Car 3");
         lines.Add("move Ghost 0 0 1.5");

@@ -36,6 +36,7 @@ public class PersistentData : MonoBehaviour
 	public class Customizations
 	{
 		public bool isLastSelectionBodyColor;
+		public int tireType;
 	}
 
 	[System.Serializable]
@@ -146,5 +147,14 @@ public class PersistentData : MonoBehaviour
 		Trollpants.CloudOnce.CloudVariables.selectedTrack = selectedTrack;
 		Trollpants.CloudOnce.CloudVariables.selectedChampionship = selectedChampionship;
 		Trollpants.CloudOnce.CloudVariables.selectedVehicle = selectedVehicle;
+	}
+
+	/// <summary>
+	/// Puts the vehicle's saved tyre choice onto the car, or its stock tyres.
+	/// </summary>
+	public void ApplyTireTuning(CarDynamics carDynamics, int vehicleIndex, bool stockTires)
+	{
+		carDynamics.tireType = stockTires ? 0 : vehicles[vehicleIndex].customizations.tireType;
+		carDynamics.SetTiresType();
 	}
 }

@@ -1,0 +1,167 @@
+using UnityEngine;
+using Xunit;
+
+public class RaceScreenTests : EngineTest
+{
+    UIManager screen;
+    GameObject car;
+    PersistentData data;
+    Light sun;
+
+    UIManager Race(bool intro)
+    {
+        Engine.LoadScene(delegate
+        {
+            data = Make("Data").AddComponent<PersistentData>();
+            data.vehicles = new PersistentData.Vehicle[] { new PersistentData.Vehicle(), new PersistentData.Vehicle() };
+            data.vehicles[1].customizations.tireType = 2;
+            data.selectedVehicle = 1;
+            GameObject camera = Make("Camera");
+            camera.tag = "MainCamera";
+            camera.AddComponent<Camera>();
+            camera.AddComponent<Animation>();
+            sun = Make("Sun").AddComponent<Light>();
+            car = Make("Car");
+            car.AddComponent<CarDynamics>().axles.frontAxle.wheels = new Wheel[] { Make("Wheel", car.transform).AddComponent<Wheel>() };
+            car.AddComponent<Drivetrain>();
+            car.AddComponent<Arcader>();
+            car.AddComponent<CarCameras>();
+            car.AddComponent<PointsManager>();
+            car.AddComponent<NGUIDashBoard>();
+            car.AddComponent<MobileCarController>();
+            screen = Make("UI").AddComponent<UIManager>();
+            screen.raceManager = Make("Race").AddComponent<RaceManager>();
+            screen.raceManager.playerCar = car;
+            screen.maskMapManager = Make("Map").AddComponent<MaskMapManager>();
+            screen.maskMapManager.enabled = false;
+            if (intro) screen.introSequence = Make("Intro").AddComponent<WellFired.USSequencer>();
+            screen.raceUI = Make("RaceUI");
+            screen.speedLabel = Make("Speed").AddComponent<UILabel>();
+            screen.totalPointsLabel = Make("Total").AddComponent<UILabel>();
+            screen.partialPointsLabel = Make("Partial").AddComponent<UILabel>();
+            screen.partialPointsLabel.gameObject.AddComponent<UISlider>();
+            screen.throttleSlider = Make("Throttle").AddComponent<UISlider>();
+            foreach (string name in new string[] { "shiftButtons", "leftRightButtons", "handbrakeButton", "handbrakeRightButton", "sliderControls", "buttonControls" })
+                typeof(UIManager).GetField(name).SetValue(screen, Make(name));
+        });
+        return screen;
+    }
+
+    MobileCarController Controller() { return (MobileCarController)car.GetComponent<CarDynamics>().carController; }
+
+    [Fact]
+    public void TheIntroHidesTheRaceLoopsAndATouchOrClickStartsTheRace()
+    {
+        foreach (bool touch in new bool[] { true, false })
+        {
+            Race(true);
+            Engine.frameTime = 1f;
+            Engine.Step();
+            Assert.False(car.activeSelf || screen.raceManager.gameObject.activeSelf || screen.maskMapManager.gameObject.activeSelf || screen.raceUI.activeSelf);
+            Assert.True(screen.introSequence.IsPlaying);
+            Engine.Run(10);
+            Assert.True(screen.introSequence.IsPlaying);
+            Assert.True(screen.introSequence.RunningTime < 10);
+
+            if (touch) Input.SetTouches(new Touch());
+            else Input.SetMouseButton(0, true);
+            Engine.Step();
+            Assert.True(screen.introSequenceStopped);
+            Assert.False(screen.introSequence.IsPlaying);
+            Assert.True(car.activeSelf && screen.raceUI.activeSelf && screen.maskMapManager.gameObject.activeSelf);
+            Assert.Null(Camera.main.GetComponent<Animation>());
+            Engine.Reset(prefsPath);
+        }
+    }
+
+    [Fact]
+    public void StartRaceJoinsTheScreenToTheCarAndTheSliderMovesTheThrottle()
+    {
+        Race(false);
+        data.UnitKmh = true;
+        Engine.Step();
+        Assert.Equal(screen.totalPointsLabel, car.GetComponent<PointsManager>().totalPointsLabel);
+        Assert.Equal("0 points", screen.totalPointsLabel.text);
+        Assert.Equal(screen.partialPointsLabel.GetComponent<UISlider>(), car.GetComponent<PointsManager>().partialPointsSlider);
+        Assert.Equal(screen.speedLabel, car.GetComponent<NGUIDashBoard>().speedLabel);
+        Assert.Equal("0 km/h", screen.speedLabel.text);
+        screen.throttleSlider.value = 0.6f;
+        Engine.Step();
+        Assert.Equal(0.6f, Controller().throttle);
+        Assert.Equal("Tire2", car.GetComponentInChildren<Wheel>().tires);
+    }
+
+    [Fact]
+    public void EachOptionIsPutOntoTheCar()
+    {
+        Race(false);
+        data.difficulty = 0.25f;
+        data.steerSensivity = 1f;
+        data.newDriftHelper = true;
+        data.transmissionManual = true;
+        data.steerTilt = false;
+        data.throttleSlider = true;
+        data.autoThrottle = true;
+        data.shadows = true;
+        Engine.Step();
+        MobileCarController c = Controller();
+        Assert.Equal(1.5f, car.GetComponent<Arcader>().overallStrength);
+        Assert.Equal(1.5f, c.newAssistanceStrenght);
+        Assert.Equal(500f, c.buttonSensitivity);
+        Assert.Equal(6f, c.steerInputMultiplier);
+        Assert.Equal(0.001f, c.steerTime);
+        Assert.Equal(0.001f, c.steerReleaseTime);
+        Assert.Equal("New", car.GetComponent<CarDynamics>().tireSuffix);
+        Assert.Equal(0.5f, c.steerInputLinearity);
+        Assert.True(c.newDriftHelper && screen.shiftButtons.activeSelf && !c.autoReverse);
+        Assert.False(car.GetComponent<Drivetrain>().automatic);
+        Assert.True(screen.leftRightButtons.activeSelf && screen.handbrakeRightButton.activeSelf && !screen.handbrakeButton.activeSelf);
+        Assert.False(c.useAccelerometerForSteering);
+        Assert.True(screen.sliderControls.activeSelf && !screen.buttonControls.activeSelf);
+        Assert.Equal(60f, screen.handbrakeRightButton.transform.localPosition.y);
+        Assert.Equal(0f, c.NGUIThrottleInput);
+        Assert.Equal(LightShadows.Soft, sun.shadows);
+
+        Engine.Reset(prefsPath);
+        Race(false);
+        data.steerSensivity = 0.25f;
+        data.steerTilt = true;
+        data.autoThrottle = true;
+        Engine.Step();
+        c = Controller();
+        Assert.Equal(187.5f, c.buttonSensitivity);
+        Assert.Equal(0.375f, c.steerTime);
+        Assert.Equal(0.25f, c.steerInputLinearity);
+        Assert.True(c.useAccelerometerForSteering && car.GetComponent<Drivetrain>().automatic && c.autoReverse);
+        Assert.Equal(228f, screen.handbrakeRightButton.transform.localPosition.y);
+        Assert.Equal(1f, c.NGUIThrottleInput);
+        Assert.Equal(NGUIDashBoard.Unit.mph, car.GetComponent<NGUIDashBoard>().speedUnit);
+        Assert.Equal("0 mph", screen.speedLabel.text);
+    }
+
+    [Fact]
+    public void EscapePausesOnlyOnceTheRaceHasStarted()
+    {
+        Race(true);
+        Engine.Step();
+        Input.SetKey(KeyCode.Escape, true);
+        Engine.Step();
+        Assert.Equal(1f, Time.timeScale);
+        Input.SetKey(KeyCode.Escape, false);
+        Input.SetMouseButton(0, true);
+        Engine.Step();
+        Input.SetKey(KeyCode.Escape, true);
+        Engine.Step();
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(AudioListener.pause);
+    }
+
+    [Fact]
+    public void FormatTimeGivesMinutesSecondsAndCentiseconds()
+    {
+        UIManager ui = Make("UI").AddComponent<UIManager>();
+        Assert.Equal("01:05:25", ui.FormatTime(65.25f));
+        Assert.Equal("00:00:00", ui.FormatTime(0f));
+        Assert.Equal("12:00:99", ui.FormatTime(720.999f));
+    }
+}
