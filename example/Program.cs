@@ -52,11 +52,13 @@ public static class Program
                 Input.SetKey(key, true);
                 Frame();
                 Input.SetKey(key, false);
+                Frame();
                 break;
             case "tilt": Input.acceleration = new Vector3(F(w[1]), 0, 0); break;
             case "move": moving[w[1]] = new Vector3(F(w[2]), F(w[3]), F(w[4])); break;
             case "turn": moving[w[1] + " turn"] = new Vector3(0, F(w[2]), 0); break;
             case "show": Show(w); break;
+            case "send": GameObject.Find(w[1]).SendMessage(w[2], null, SendMessageOptions.RequireReceiver); break;
             case "throttle": Scenes.Throttle(F(w[1])); Frame(); break;
             case "car": Console.WriteLine("car throttle " + GameObject.Find("Car").GetComponent<CarController>().throttle); break;
             default: Console.WriteLine("? " + string.Join(" ", w)); break;
@@ -73,8 +75,11 @@ public static class Program
             if (m.Key.EndsWith(" turn")) go.transform.rotation = Quaternion.Euler(0, m.Value.y, 0) * go.transform.rotation;
             else go.transform.Translate(m.Value.x, m.Value.y, m.Value.z);
         }
+        int level = Application.loadedLevel;
         Engine.Step();
+        if (Application.loadedLevel != level) Scenes.AfterLoad();
         Scenes.AfterFrame();
+        if (Application.quitRequested) { Console.WriteLine("the game quit"); Environment.Exit(0); }
     }
 
     // The labels and sprites on screen, then the objects asked for.

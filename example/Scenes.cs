@@ -8,7 +8,8 @@ public static class Scenes
 {
     public static void Build(int level)
     {
-        Race();
+        if (level == 0) Menu();
+        else Race();
     }
 
     static GameObject Make(string name, Transform parent)
@@ -35,11 +36,25 @@ public static class Scenes
         GameObject go = Make("PersistentData", null);
         go.AddComponent<MakePeristent>();
         data = go.AddComponent<PersistentData>();
+        data.playerName = "Player";
+        data.appId = "drift";
+        data.cash = 500;
+        data.raceMode = RaceMode.driftRace;
         data.tracks = new PersistentData.Track[] { Track("Harbour", "harbour", 1), Track("Canyon", "canyon", 2) };
+        data.tracks[0].isOwned = true;
+        data.tracks[0].time = "01:02:50";
+        data.tracks[0].points = 12500;
         data.tracks[1].inverseDirection = true;
+        data.tracks[1].onlyInPaidVersion = true;
+        data.championships = new PersistentData.Championship[] { new PersistentData.Championship(), new PersistentData.Championship() };
+        data.championships[0].name = "Rookie";
+        data.championships[0].isOwned = true;
+        data.championships[1].name = "Pro";
+        data.championships[1].minCupForPrevChampToUnlock = "Gold";
         data.vehicles = new PersistentData.Vehicle[] { new PersistentData.Vehicle(), new PersistentData.Vehicle() };
-        data.guiLoadingTexture = Make("LoadingImage", null).AddComponent<UITexture>();
-        data.guiSavingTexture = Make("SavingImage", null).AddComponent<UITexture>();
+        data.vehicles[0].isOwned = true;
+        data.guiLoadingTexture = Make("LoadingImage", go.transform).AddComponent<UITexture>();
+        data.guiSavingTexture = Make("SavingImage", go.transform).AddComponent<UITexture>();
         data.guiLoadingTexture.gameObject.SetActive(false);
         data.guiSavingTexture.gameObject.SetActive(false);
     }
@@ -50,6 +65,138 @@ public static class Scenes
         t.id = id;
         t.levelIndex = level;
         return t;
+    }
+
+    static GameObject Button(string name, Transform parent, GameObject target, string function)
+    {
+        GameObject go = Make(name, parent);
+        UIButtonMessage message = go.AddComponent<UIButtonMessage>();
+        message.target = target;
+        message.functionName = function;
+        return go;
+    }
+    static UIToggle Toggle(string name, Transform parent, int group, EventDelegate.Callback handler)
+    {
+        UIToggle toggle = Make(name, parent).AddComponent<UIToggle>();
+        toggle.group = group;
+        EventDelegate.Add(toggle.onChange, handler);
+        return toggle;
+    }
+    static UILabel Label(string name, Transform parent)
+    {
+        return Make(name, parent).AddComponent<UILabel>();
+    }
+    static CameraLocation Location(string name, float carAngle)
+    {
+        CameraLocation location = new CameraLocation();
+        location.name = name;
+        location.carEulerAngleY = carAngle;
+        return location;
+    }
+
+    // The menu: the garage showroom, the selection, the dialogs and the leaderboards.
+    static void Menu()
+    {
+        Data();
+        GameObject camera = Make("MainCamera", null);
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>();
+        OrbitCamera orbit = camera.AddComponent<OrbitCamera>();
+        orbit.cameraLocations = new CameraLocation[] { Location("trackSelection", 30), Location("carSelection", 150), Location("return", 30) };
+        orbit.spawnPosition = Make("SpawnPosition", null);
+        GameObject platform = Make("RotatingPlatform", null);
+        GameObject car = Make("ShowroomCar", orbit.spawnPosition.transform);
+        car.AddComponent<CarDynamics>().axles.frontAxle.wheels = new Wheel[] { Make("WheelFL", car.transform).AddComponent<Wheel>(), Make("WheelFR", car.transform).AddComponent<Wheel>() };
+        car.GetComponent<CarDynamics>().frontRearWeightRepartition = 0.55f;
+
+        GameObject ui = Make("UI Root", null);
+        MenuManager menu = Make("MenuManager", ui.transform).AddComponent<MenuManager>();
+        GameObject m = menu.gameObject;
+        menu.uiRoot = ui;
+        menu.pitchCamera = orbit;
+        menu.currentVehicle = car;
+        menu.spawnPosition = orbit.spawnPosition;
+        menu.rotatingPlatform = platform.transform;
+        menu.introSequence = Make("IntroSequence", null).AddComponent<WellFired.USSequencer>();
+        menu.menuMusicIntro = Make("MenuMusicIntro", null).AddComponent<AudioSource>();
+        menu.menuMusicIntro.clip = AudioClip.Create("MenuIntro", 44100, 2, 44100, false);
+        menu.menuMusicLoop = Make("MenuMusicLoop", null).AddComponent<AudioSource>();
+        menu.menuMusicLoop.clip = AudioClip.Create("MenuLoop", 44100 * 10, 2, 44100, false);
+        menu.menuMusicLoop.loop = true;
+        menu.menuMusicLoop.mute = true;
+
+        menu.nextButton = Button("NextButton", ui.transform, m, "OnNextClick").AddComponent<UISprite>();
+        menu.nextButton.spriteName = "NEXT_button";
+        Button("BuyButton", ui.transform, m, "OnBuyClick");
+        Button("BackButton", ui.transform, m, "OnGoBack");
+        menu.cashRoot = Make("CashRoot", ui.transform);
+        menu.cashLabel = Label("CashLabel", menu.cashRoot.transform);
+        menu.WeightDistrValue = Label("WeightDistrValue", ui.transform);
+        menu.flagWelcome = Make("FlagWelcome", ui.transform).AddComponent<UISprite>();
+        menu.flagProfile = Make("FlagProfile", ui.transform).AddComponent<UISprite>();
+        menu.InAppPurchasePanel = Make("InAppPurchasePanel", ui.transform);
+        Label("BuyLabel", menu.InAppPurchasePanel.transform).text = "Buy this item?";
+        menu.InAppPurchasePanel.SetActive(false);
+        menu.dialogPanel = Make("DialogPanel", ui.transform);
+        menu.dialogLabel = Label("DialogLabel", menu.dialogPanel.transform);
+        menu.dialogOkButton = Button("DialogOk", menu.dialogPanel.transform, m, "HideDialogPanel");
+        menu.areYouSureButtons = Make("AreYouSure", menu.dialogPanel.transform);
+        Button("YesButton", menu.areYouSureButtons.transform, m, "OnYesClick");
+        Button("NoButton", menu.areYouSureButtons.transform, m, "OnNoClick");
+        menu.dialogPanel.SetActive(false);
+
+        Toggle("FreeRideToggle", ui.transform, 10, menu.OnActivateFreeride);
+        Toggle("DriftRaceToggle", ui.transform, 10, menu.OnActivateDriftRace);
+        Toggle("TimeAttackToggle", ui.transform, 10, menu.OnActivateTimeAttackRace);
+        Toggle("BodyColorTab", ui.transform, 11, menu.OnActivateBodyColor);
+        Toggle("VinylTab", ui.transform, 11, menu.OnActivateVinyl);
+        Toggle("WeightTab", ui.transform, 11, menu.OnActivateWeightDistr);
+        Toggle("TiresTab", ui.transform, 11, menu.OnActivateTireType);
+        Toggle("SteeringTab", ui.transform, 11, menu.OnActivateSteeringAngle);
+        string[] thumbs = { "TrackThumb", "CarThumb", "ColorThumb", "VinylThumb" };
+        foreach (string thumb in thumbs)
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject t = Button(thumb + i, ui.transform, m, "OnThumbnailClick");
+                t.AddComponent<ThumbIndex>().index = i;
+                t.GetComponent<ThumbIndex>().canBuy = i == 1;
+                UIButtonDragMessage drag = t.AddComponent<UIButtonDragMessage>();
+                drag.target = m;
+                drag.functionName = "OnThumbnailClick";
+            }
+        menu.championshipGrid = Make("ChampionshipGrid", ui.transform).AddComponent<UIGrid>();
+        menu.championshipClones = new GameObject[2];
+        for (int i = 0; i < 2; i++) Label("referenceEntry" + (i + 1), menu.championshipGrid.transform).text = data.championships[i].name;
+
+        Leaderboard(menu, ui.transform);
+    }
+
+    // The leaderboard panel, its row template, its tabs and the buttons that save a score.
+    static void Leaderboard(MenuManager menu, Transform ui)
+    {
+        GameObject m = menu.gameObject;
+        Button("LeaderboardButton", ui, m, "ShowAndRenderLeaderboard");
+        Button("SaveLocalButton", ui, m, "SaveLocalLeaderboard");
+        Button("SaveOnlineButton", ui, m, "SaveOnlineLeaderboard");
+        menu.leaderboardClonesNumber = 5;
+        menu.LeaderboardPanel = Make("LeaderboardPanel", ui);
+        Transform panel = menu.LeaderboardPanel.transform;
+        menu.TrackNameLeaderboardLabel = Label("TrackNameLabel", panel);
+        menu.flagWorld = Make("FlagWorld", panel).AddComponent<UISprite>();
+        menu.flagCountry = Make("FlagCountry", panel).AddComponent<UISprite>();
+        GameObject scroll = Make("ScrollView", panel);
+        scroll.AddComponent<UIScrollView>();
+        GameObject row = Make("referenceEntry", scroll.AddComponent<UIGrid>().transform);
+        foreach (string field in new string[] { "position", "playerName", "trackTime", "trackPoints", "createTime" })
+            Label(field, row.transform);
+        Make("flag", row.transform).AddComponent<UISprite>();
+        menu.leaderboardOnlineWorldChk = Toggle("WorldTab", panel, 20, menu.OnActivateOnlineWorld);
+        menu.leaderboardOnlineCountryChk = Toggle("CountryTab", panel, 20, menu.OnActivateOnlineCountry);
+        menu.leaderboardLocalChk = Toggle("LocalTab", panel, 20, menu.OnActivateLocal);
+        menu.leaderboardDriftRaceChk = Toggle("DriftTab", panel, 21, menu.OnActivateLeadDriftRace);
+        menu.leaderboardTimeAttackRaceChk = Toggle("TimeAttackTab", panel, 21, menu.OnActivateLeadTimeAttackRace);
+        Button("CloseButton", panel, m, "OnGoBack");
+        menu.LeaderboardPanel.SetActive(false);
     }
 
     // The in-race options panel: a widget for each of OptionsManager's, on and off in pairs.
@@ -210,7 +357,9 @@ public static class Scenes
     // What the scene shows once loaded.
     public static void AfterLoad()
     {
+        Console.WriteLine("level " + Application.loadedLevel + " loaded");
         OptionsManager options = (OptionsManager)Object.FindObjectOfType(typeof(OptionsManager));
+        if (options == null) return;
         string shown = "options:";
         foreach (System.Reflection.FieldInfo f in typeof(OptionsManager).GetFields())
         {
@@ -249,6 +398,10 @@ public static class Scenes
     public static List<string> Demo()
     {
         List<string> lines = new List<string>();
+        lines.Add("run 2");
+        lines.Add("click NextButton");
+        lines.Add("click BodyColorTab");
+        lines.Add("click NextButton");
         lines.Add("mouse down");
         lines.Add("run 1");
         lines.Add("mouse up");

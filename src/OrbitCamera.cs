@@ -33,8 +33,15 @@ public class OrbitCamera : MonoBehaviour {
 	public float maximumDistance = 100f;
 
 	public bool cameraOnPosition;
+
+	// The menu's viewpoints; the last one holds the pose to return to.
+	public CameraLocation[] cameraLocations;
+	public int activeLocation;
+	// Set while the camera is moving to a location.
+	public bool isActive;
+	public float yawVelocity;
 		
-	private float smoothTime = 0.3f;
+	public float smoothTime = 0.3f;
 	private Vector3 vdistance;
 	private Quaternion targetRotation;
 	private Vector3 targetPosition;

@@ -23,6 +23,8 @@ public class PersistentData : MonoBehaviour
 		public int levelIndex;
 		public int levelIndexFreeVersion;
 		public bool inverseDirection;
+		public bool isOwned;
+		public bool onlyInPaidVersion;
 	}
 
 	[System.Serializable]
@@ -30,6 +32,8 @@ public class PersistentData : MonoBehaviour
 	{
 		public string name;
 		public string minCupForPrevChampToUnlock;
+		public bool isOwned;
+		public bool onlyInPaidVersion;
 	}
 
 	[System.Serializable]
@@ -37,12 +41,16 @@ public class PersistentData : MonoBehaviour
 	{
 		public bool isLastSelectionBodyColor;
 		public int tireType;
+		public int bodyColor;
+		public int vinyl;
 	}
 
 	[System.Serializable]
 	public class Vehicle
 	{
 		public Customizations customizations = new Customizations();
+		public bool isOwned;
+		public bool onlyInPaidVersion;
 	}
 
 	[System.Serializable]
@@ -115,6 +123,21 @@ public class PersistentData : MonoBehaviour
 	public bool isPurchaseEnded;
 	public bool isTransactionsRestored;
 	public bool isRestoreSuccess;
+
+	/// <summary>
+	/// Reads back what the menu saved: the race mode, the selected car and its customization.
+	/// </summary>
+	void Awake()
+	{
+		raceMode = (RaceMode)System.Enum.Parse(typeof(RaceMode), PlayerPrefs.GetString("raceMode", raceMode + ""));
+		selectedVehicle = PlayerPrefs.GetInt("selectedVehicle", selectedVehicle);
+		for (int i = 0; vehicles != null && i < vehicles.Length; i++)
+		{
+			vehicles[i].customizations.bodyColor = PlayerPrefs.GetInt("bodyColor" + i, vehicles[i].customizations.bodyColor);
+			vehicles[i].customizations.vinyl = PlayerPrefs.GetInt("vinyl" + i, vehicles[i].customizations.vinyl);
+			vehicles[i].customizations.isLastSelectionBodyColor = bool.Parse(PlayerPrefs.GetString("isLastSelectionBodyColor" + i, vehicles[i].customizations.isLastSelectionBodyColor + ""));
+		}
+	}
 
 	void Start()
 	{

@@ -117,7 +117,7 @@ namespace UnityEngine
         static void DestroyTree(GameObject go)
         {
             foreach (Transform child in go.transform.children.ToArray()) DestroyTree(child.gameObject);
-            foreach (Component c in go.components.ToArray()) DestroyComponent(c);
+            for (int k = go.components.Count - 1; k >= 0; k--) DestroyComponent(go.components[k]);
             go.destroyed = true;
             objects.Remove(go);
         }
