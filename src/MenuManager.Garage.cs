@@ -191,7 +191,6 @@ public partial class MenuManager : MonoBehaviour
 		else if (mode == MenuMode.carSelection)
 		{
 			indexC = persistentData.selectedVehicle = thumb.index;
-			currentVehicle.name = "Car" + indexC;
 			UpdateSelection();
 		}
 		else if (mode == MenuMode.bodyColorSelection || mode == MenuMode.vinylSelection)
