@@ -264,6 +264,7 @@ public static class Scenes
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>();
         camera.AddComponent<TiltHorizon>();
+        camera.AddComponent<Animation>();
         camera.AddComponent<Kino.Bloom>();
         camera.AddComponent<Vignetting>();
         Make("Sun", null).AddComponent<Light>();

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class OptionsAndAudioTests : EngineTest
 {
@@ -19,33 +19,15 @@ public class OptionsAndAudioTests : EngineTest
         return data;
     }
 
+    // The race scene as the example's host builds it, with its options panel.
     OptionsManager Options()
     {
-        OptionsManager options = null;
-        Engine.LoadScene(delegate
-        {
-            Data();
-            GameObject camera = Make("Camera");
-            camera.tag = "MainCamera";
-            camera.AddComponent<Camera>();
-            bloom = camera.AddComponent<Kino.Bloom>();
-            vignetting = camera.AddComponent<Vignetting>();
-            sun = Make("Sun").AddComponent<Light>();
-            options = Make("Options").AddComponent<OptionsManager>();
-            int toggles = 0;
-            foreach (FieldInfo f in typeof(OptionsManager).GetFields())
-            {
-                if (f.FieldType == typeof(UISlider))
-                    f.SetValue(options, Make(f.Name, options.transform).AddComponent<UISlider>());
-                else if (f.FieldType == typeof(UIToggle))
-                {
-                    UIToggle toggle = Make(f.Name, options.transform).AddComponent<UIToggle>();
-                    toggle.group = 1 + toggles++ / 2;
-                    f.SetValue(options, toggle);
-                }
-            }
-        });
-        return options;
+        Engine.LoadScene(delegate { Scenes.Build(1); });
+        data = (PersistentData)Object.FindObjectOfType(typeof(PersistentData));
+        bloom = Camera.main.GetComponent<Kino.Bloom>();
+        vignetting = Camera.main.GetComponent<Vignetting>();
+        sun = (Light)Object.FindObjectOfType(typeof(Light));
+        return (OptionsManager)Object.FindObjectOfType(typeof(OptionsManager));
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class RaceScreenTests : EngineTest
 {
@@ -8,42 +9,17 @@ public class RaceScreenTests : EngineTest
     PersistentData data;
     Light sun;
 
+    // The race scene as the example's host builds it, with or without its intro.
     UIManager Race(bool intro)
     {
-        Engine.LoadScene(delegate
-        {
-            data = Make("Data").AddComponent<PersistentData>();
-            data.vehicles = new PersistentData.Vehicle[] { new PersistentData.Vehicle(), new PersistentData.Vehicle() };
-            data.vehicles[1].customizations.tireType = 2;
-            data.selectedVehicle = 1;
-            GameObject camera = Make("Camera");
-            camera.tag = "MainCamera";
-            camera.AddComponent<Camera>();
-            camera.AddComponent<Animation>();
-            sun = Make("Sun").AddComponent<Light>();
-            car = Make("Car");
-            car.AddComponent<CarDynamics>().axles.frontAxle.wheels = new Wheel[] { Make("Wheel", car.transform).AddComponent<Wheel>() };
-            car.AddComponent<Drivetrain>();
-            car.AddComponent<Arcader>();
-            car.AddComponent<CarCameras>();
-            car.AddComponent<PointsManager>();
-            car.AddComponent<NGUIDashBoard>();
-            car.AddComponent<MobileCarController>();
-            screen = Make("UI").AddComponent<UIManager>();
-            screen.raceManager = Make("Race").AddComponent<RaceManager>();
-            screen.raceManager.playerCar = car;
-            screen.maskMapManager = Make("Map").AddComponent<MaskMapManager>();
-            screen.maskMapManager.enabled = false;
-            if (intro) screen.introSequence = Make("Intro").AddComponent<WellFired.USSequencer>();
-            screen.raceUI = Make("RaceUI");
-            screen.speedLabel = Make("Speed").AddComponent<UILabel>();
-            screen.totalPointsLabel = Make("Total").AddComponent<UILabel>();
-            screen.partialPointsLabel = Make("Partial").AddComponent<UILabel>();
-            screen.partialPointsLabel.gameObject.AddComponent<UISlider>();
-            screen.throttleSlider = Make("Throttle").AddComponent<UISlider>();
-            foreach (string name in new string[] { "shiftButtons", "leftRightButtons", "handbrakeButton", "handbrakeRightButton", "sliderControls", "buttonControls" })
-                typeof(UIManager).GetField(name).SetValue(screen, Make(name));
-        });
+        Engine.LoadScene(delegate { Scenes.Build(1); });
+        screen = (UIManager)Object.FindObjectOfType(typeof(UIManager));
+        if (!intro) screen.introSequence = null;
+        car = screen.raceManager.playerCar;
+        screen.raceManager.indexC = 1;
+        data = (PersistentData)Object.FindObjectOfType(typeof(PersistentData));
+        data.vehicles[1].customizations.tireType = 2;
+        sun = (Light)Object.FindObjectOfType(typeof(Light));
         return screen;
     }
 
@@ -78,7 +54,6 @@ public class RaceScreenTests : EngineTest
     public void StartRaceJoinsTheScreenToTheCarAndTheSliderMovesTheThrottle()
     {
         Race(false);
-        data.UnitKmh = true;
         Engine.Step();
         Assert.Equal(screen.totalPointsLabel, car.GetComponent<PointsManager>().totalPointsLabel);
         Assert.Equal("0 points", screen.totalPointsLabel.text);
@@ -125,6 +100,7 @@ public class RaceScreenTests : EngineTest
         Engine.Reset(prefsPath);
         Race(false);
         data.steerSensivity = 0.25f;
+        data.UnitKmh = false;
         data.steerTilt = true;
         data.autoThrottle = true;
         Engine.Step();
