@@ -18,7 +18,6 @@ public class Axle
 public class Axles
 {
     public Axle frontAxle = new Axle();
-    public Axle rearAxle = new Axle();
 }
 
 public class CarController : MonoBehaviour

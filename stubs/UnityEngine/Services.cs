@@ -120,7 +120,6 @@ namespace UnityEngine
             File.WriteAllLines(path, lines);
         }
 
-        public static bool HasKey(string key) { return values.ContainsKey(key); }
         public static void SetString(string key, string value) { values[key] = value ?? ""; }
         public static void SetInt(string key, int value) { values[key] = value; }
         public static void SetFloat(string key, float value) { values[key] = value; }
