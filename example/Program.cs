@@ -58,7 +58,12 @@ public static class Program
             case "move": moving[w[1]] = new Vector3(F(w[2]), F(w[3]), F(w[4])); break;
             case "turn": moving[w[1] + " turn"] = new Vector3(0, F(w[2]), 0); break;
             case "show": Show(w); break;
-            case "send": GameObject.Find(w[1]).SendMessage(w[2], null, SendMessageOptions.RequireReceiver); break;
+            case "press":
+            case "release":
+                Input.SetMouseButton(0, w[0] == "press");
+                GameObject.Find(w[1]).SendMessage("OnPress", w[0] == "press", SendMessageOptions.DontRequireReceiver);
+                Frame();
+                break;
             case "throttle": Scenes.Throttle(F(w[1])); Frame(); break;
             case "car": Console.WriteLine("car throttle " + GameObject.Find("Car").GetComponent<CarController>().throttle); break;
             default: Console.WriteLine("? " + string.Join(" ", w)); break;

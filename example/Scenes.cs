@@ -75,6 +75,16 @@ public static class Scenes
         message.functionName = function;
         return go;
     }
+    // A widget that sends one message when pressed and another when let go.
+    static void PressButton(string name, Transform parent, GameObject target, string pressFunction, string releaseFunction)
+    {
+        GameObject go = Button(name, parent, target, pressFunction);
+        go.GetComponent<UIButtonMessage>().trigger = UIButtonMessage.Trigger.OnPress;
+        UIButtonMessage release = go.AddComponent<UIButtonMessage>();
+        release.target = target;
+        release.functionName = releaseFunction;
+        release.trigger = UIButtonMessage.Trigger.OnRelease;
+    }
     static UIToggle Toggle(string name, Transform parent, int group, EventDelegate.Callback handler)
     {
         UIToggle toggle = Make(name, parent).AddComponent<UIToggle>();
@@ -86,11 +96,18 @@ public static class Scenes
     {
         return Make(name, parent).AddComponent<UILabel>();
     }
-    static CameraLocation Location(string name, float carAngle)
+    // A viewpoint on the camera's orbit around the spawn position, with room to pitch and zoom.
+    static CameraLocation Location(string name, float carAngle, float pitch, float yaw, float distance)
     {
         CameraLocation location = new CameraLocation();
         location.name = name;
         location.carEulerAngleY = carAngle;
+        location.eulerAngles = new Vector3(pitch, yaw, 0);
+        location.position = Quaternion.Euler(pitch, yaw, 0) * new Vector3(0, 0, -distance);
+        location.minimumPitch = 0;
+        location.maximumPitch = 60;
+        location.minimumDistance = distance - 3;
+        location.maximumDistance = distance + 5;
         return location;
     }
 
@@ -102,10 +119,15 @@ public static class Scenes
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>();
         OrbitCamera orbit = camera.AddComponent<OrbitCamera>();
-        orbit.cameraLocations = new CameraLocation[] { Location("trackSelection", 30), Location("carSelection", 150), Location("return", 30) };
+        orbit.enableCameraRotation = true;
+        orbit.pitch = 15;
+        orbit.distance = 8;
+        orbit.maximumPitch = 60;
+        orbit.smoothTime = 0.2f;
+        orbit.cameraLocations = new CameraLocation[] { Location("trackSelection", 30, 15, 0, 8), Location("carSelection", 150, 10, 60, 6), Location("return", 30, 15, 0, 8) };
         orbit.spawnPosition = Make("SpawnPosition", null);
         GameObject platform = Make("RotatingPlatform", null);
-        GameObject car = Make("ShowroomCar", orbit.spawnPosition.transform);
+        GameObject car = Make("ShowroomCar", null);
         car.AddComponent<CarDynamics>().axles.frontAxle.wheels = new Wheel[] { Make("WheelFL", car.transform).AddComponent<Wheel>(), Make("WheelFR", car.transform).AddComponent<Wheel>() };
         car.GetComponent<CarDynamics>().frontRearWeightRepartition = 0.55f;
 
@@ -129,6 +151,8 @@ public static class Scenes
         menu.nextButton.spriteName = "NEXT_button";
         Button("BuyButton", ui.transform, m, "OnBuyClick");
         Button("BackButton", ui.transform, m, "OnGoBack");
+        PressButton("RotateButton", ui.transform, m, "OnRotatePress", "OnRotateRelease");
+        PressButton("SelectArea", ui.transform, camera, "OnSelectPress", "OnSelectRelease");
         menu.cashRoot = Make("CashRoot", ui.transform);
         menu.cashLabel = Label("CashLabel", menu.cashRoot.transform);
         menu.WeightDistrValue = Label("WeightDistrValue", ui.transform);

@@ -25,10 +25,8 @@ public enum LeaderboardType
 	local,
 }
 
-/// <summary>
-/// The menu's other part: its scene references and state, the garage selection, the dialogs and
-/// the leaderboard rows.
-/// </summary>
+// The menu's other part: its scene references and state, the garage selection, the dialogs and
+// the leaderboard rows.
 public partial class MenuManager : MonoBehaviour
 {
 	public struct PlayerLocalScore
@@ -57,6 +55,8 @@ public partial class MenuManager : MonoBehaviour
 	bool isStartRace;
 	bool nextLevelLoading;
 	int i;
+	// The customization tab that is on, turned off again on the way back to car selection.
+	UIToggle customizationTab;
 
 	// Showroom
 	public OrbitCamera pitchCamera;
@@ -133,7 +133,7 @@ public partial class MenuManager : MonoBehaviour
 		indexC = persistentData.selectedVehicle;
 		indexLead = indexT;
 
-		if (persistentData.careerMode)
+		if(persistentData.careerMode)
 		{
 			mode = MenuMode.careerSelection;
 			LoadChampionshipClones();
@@ -149,17 +149,15 @@ public partial class MenuManager : MonoBehaviour
 		UpdateSelection();
 	}
 
-	/// <summary>
-	/// isItemOwned and onlyInPaidVersion follow the selected track or championship, or the car.
-	/// </summary>
+	// isItemOwned and onlyInPaidVersion follow the selected track or championship, or the car.
 	void UpdateSelection()
 	{
-		if (mode == MenuMode.trackSelection)
+		if(mode == MenuMode.trackSelection)
 		{
 			isItemOwned = persistentData.tracks[indexT].isOwned;
 			onlyInPaidVersion = persistentData.tracks[indexT].onlyInPaidVersion;
 		}
-		else if (mode == MenuMode.careerSelection)
+		else if(mode == MenuMode.careerSelection)
 		{
 			isItemOwned = persistentData.championships[indexCR].isOwned;
 			onlyInPaidVersion = persistentData.championships[indexCR].onlyInPaidVersion;
@@ -171,69 +169,101 @@ public partial class MenuManager : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// A garage thumbnail was clicked or dragged: selects by mode what it shows.
-	/// </summary>
+	// A garage thumbnail was clicked or dragged: selects by mode what it shows. A car, colour or
+	// vinyl for sale is shown, but only what the player owns goes into PersistentData.
 	void OnThumbnailClick(GameObject thumbnail)
 	{
 		ThumbIndex thumb = thumbnail.GetComponent<ThumbIndex>();
 
-		if (mode == MenuMode.trackSelection)
+		if(mode == MenuMode.trackSelection)
 		{
 			indexT = indexLead = persistentData.selectedTrack = thumb.index;
 			UpdateSelection();
 		}
-		else if (mode == MenuMode.careerSelection)
+		else if(mode == MenuMode.careerSelection)
 		{
 			indexCR = persistentData.selectedChampionship = thumb.index;
 			UpdateSelection();
 		}
-		else if (mode == MenuMode.carSelection)
+		else if(mode == MenuMode.carSelection)
 		{
-			indexC = persistentData.selectedVehicle = thumb.index;
+			indexC = thumb.index;
 			UpdateSelection();
+			if(isItemOwned)
+			{
+				persistentData.selectedVehicle = indexC;
+			}
 		}
-		else if (mode == MenuMode.bodyColorSelection || mode == MenuMode.vinylSelection)
+		else if(mode == MenuMode.bodyColorSelection || mode == MenuMode.vinylSelection)
 		{
 			isBodyColorSelected = mode == MenuMode.bodyColorSelection;
 			isVilynSelected = mode == MenuMode.vinylSelection;
 			isSelectionChanged = true;
-			// A colour or vinyl that can still be bought is not the player's yet.
-			isItemOwned = !thumb.canBuy;
-			if (isBodyColorSelected)
-				persistentData.vehicles[indexC].customizations.bodyColor = thumb.index;
-			else
-				persistentData.vehicles[indexC].customizations.vinyl = thumb.index;
+			// A colour or vinyl that can still be bought, or one on a car for sale, is not the
+			// player's yet.
+			isItemOwned = !thumb.canBuy && persistentData.vehicles[indexC].isOwned;
+			if(isItemOwned)
+			{
+				if(isBodyColorSelected)
+				{
+					persistentData.vehicles[indexC].customizations.bodyColor = thumb.index;
+				}
+				else
+				{
+					persistentData.vehicles[indexC].customizations.vinyl = thumb.index;
+				}
+			}
 		}
 	}
 
-	public void OnActivateBodyColor() { ActivateCustomization(MenuMode.bodyColorSelection); }
-	public void OnActivateVinyl() { ActivateCustomization(MenuMode.vinylSelection); }
-	public void OnActivateWeightDistr() { ActivateCustomization(MenuMode.weightDistrSelection); }
-	public void OnActivateTireType() { ActivateCustomization(MenuMode.tireTypeSelection); }
-	public void OnActivateSteeringAngle() { ActivateCustomization(MenuMode.steeringAngleSelection); }
+	public void OnActivateBodyColor()
+	{
+		ActivateCustomization(MenuMode.bodyColorSelection);
+	}
+
+	public void OnActivateVinyl()
+	{
+		ActivateCustomization(MenuMode.vinylSelection);
+	}
+
+	public void OnActivateWeightDistr()
+	{
+		ActivateCustomization(MenuMode.weightDistrSelection);
+	}
+
+	public void OnActivateTireType()
+	{
+		ActivateCustomization(MenuMode.tireTypeSelection);
+	}
+
+	public void OnActivateSteeringAngle()
+	{
+		ActivateCustomization(MenuMode.steeringAngleSelection);
+	}
 
 	void ActivateCustomization(MenuMode customization)
 	{
-		if (UIToggle.current.value == true)
+		if(UIToggle.current.value == true)
 		{
+			customizationTab = UIToggle.current;
 			mode = customization;
 			UpdateSelection();
 		}
 	}
 
-	/// <summary>
-	/// Makes the camera location of that name active; the car turns to it again.
-	/// </summary>
+	// Makes the camera location of that name active; the car turns to it again and its auto-turn
+	// starts anew from there.
 	void SetCameraLocation(string locationName)
 	{
-		for (int k = 0; k < pitchCamera.cameraLocations.Length; k++)
+		rotateSpeed = 0.0f;
+
+		for (i = 0; i < pitchCamera.cameraLocations.Length; i++)
 		{
-			pitchCamera.cameraLocations[k].isActive = pitchCamera.cameraLocations[k].name == locationName;
-			if (pitchCamera.cameraLocations[k].isActive)
+			pitchCamera.cameraLocations[i].isActive = pitchCamera.cameraLocations[i].name == locationName;
+			if(pitchCamera.cameraLocations[i].isActive)
 			{
-				pitchCamera.activeLocation = k;
-				pitchCamera.cameraLocations[k].carHasReachedPosition = false;
+				pitchCamera.activeLocation = i;
+				pitchCamera.cameraLocations[i].carHasReachedPosition = false;
 			}
 		}
 	}
@@ -258,9 +288,7 @@ public partial class MenuManager : MonoBehaviour
 		dialogPanel.SetActive(false);
 	}
 
-	/// <summary>
-	/// Purchases go through the app store, which is not part of this game.
-	/// </summary>
+	// Purchases go through the app store, which is not part of this game.
 	void ShowBuyPanel()
 	{
 		InAppPurchasePanel.SetActive(true);
@@ -289,31 +317,38 @@ public partial class MenuManager : MonoBehaviour
 		HideDialogPanel();
 	}
 
-	/// <summary>
-	/// Closes an open panel, else steps back one mode, else leaves the game.
-	/// </summary>
+	// Closes an open panel, else steps back one mode, else leaves the game.
 	void OnGoBack()
 	{
-		if (LeaderboardPanel.activeSelf)
+		if(LeaderboardPanel.activeSelf)
 		{
 			CloseLeaderboardPanel();
 		}
-		else if (dialogPanel.activeSelf || InAppPurchasePanel.activeSelf)
+		else if(dialogPanel.activeSelf || InAppPurchasePanel.activeSelf)
 		{
+			isStartRace = false;
 			HideDialogPanel();
 			InAppPurchasePanel.SetActive(false);
 		}
-		else if (mode == MenuMode.carSelection)
+		else if(mode == MenuMode.carSelection)
 		{
-			mode = persistentData.careerMode ? MenuMode.careerSelection : MenuMode.trackSelection;
+			if(persistentData.careerMode)
+			{
+				mode = MenuMode.careerSelection;
+			}
+			else
+			{
+				mode = MenuMode.trackSelection;
+			}
 			// The last location holds the camera's pose from before Next.
 			SetCameraLocation(pitchCamera.cameraLocations[pitchCamera.cameraLocations.Length - 1].name);
 			pitchCamera.isActive = true;
 			nextButton.spriteName = "NEXT_button";
 			UpdateSelection();
 		}
-		else if (mode != MenuMode.trackSelection && mode != MenuMode.careerSelection)
+		else if(mode != MenuMode.trackSelection && mode != MenuMode.careerSelection)
 		{
+			customizationTab.value = false;
 			EnableCarSelection();
 		}
 		else
@@ -322,22 +357,19 @@ public partial class MenuManager : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// The selected car and its customization, read back by PersistentData when the game starts.
-	/// </summary>
+	// The selected car, the last one the player owns, and its customization, read back by
+	// PersistentData when the game starts.
 	void SaveLocalVehicleProfile()
 	{
-		PersistentData.Customizations customizations = persistentData.vehicles[indexC].customizations;
-		PlayerPrefs.SetInt("selectedVehicle", indexC);
-		PlayerPrefs.SetInt("bodyColor" + indexC, customizations.bodyColor);
-		PlayerPrefs.SetInt("vinyl" + indexC, customizations.vinyl);
-		PlayerPrefs.SetString("isLastSelectionBodyColor" + indexC, customizations.isLastSelectionBodyColor + "");
+		PersistentData.Customizations customizations = persistentData.vehicles[persistentData.selectedVehicle].customizations;
+		PlayerPrefs.SetInt("selectedVehicle", persistentData.selectedVehicle);
+		PlayerPrefs.SetInt("bodyColor" + persistentData.selectedVehicle, customizations.bodyColor);
+		PlayerPrefs.SetInt("vinyl" + persistentData.selectedVehicle, customizations.vinyl);
+		PlayerPrefs.SetString("isLastSelectionBodyColor" + persistentData.selectedVehicle, customizations.isLastSelectionBodyColor + "");
 		PlayerPrefs.Save();
 	}
 
-	/// <summary>
-	/// Lets time and sound run again for the race.
-	/// </summary>
+	// Lets time and sound run again for the race.
 	void Restore()
 	{
 		Time.timeScale = 1.0f;
@@ -353,7 +385,7 @@ public partial class MenuManager : MonoBehaviour
 	{
 		foreach (Transform child in parent.transform.GetComponentsInChildren<Transform>(true))
 		{
-			if (child.name == childName && child.gameObject != parent)
+			if(child.name == childName && child.gameObject != parent)
 			{
 				return child.gameObject;
 			}
@@ -368,30 +400,26 @@ public partial class MenuManager : MonoBehaviour
 		LoadLeaderboard();
 	}
 
-	/// <summary>
-	/// Fills the pooled rows in order and hides the ones left over.
-	/// </summary>
+	// Fills the pooled rows in order and hides the ones left over.
 	void RenderListLeaderboard(List<PlayerLocalScore> scores)
 	{
-		for (int k = 0; k < leaderboardClones.Length; k++)
+		for (i = 0; i < leaderboardClones.Length; i++)
 		{
-			if (k < scores.Count)
+			if(i < scores.Count)
 			{
-				FindChildGOByName(leaderboardClones[k], "position").GetComponent<UILabel>().text = (startingPoint + k + 1) + "";
-				FindChildGOByName(leaderboardClones[k], "playerName").GetComponent<UILabel>().text = scores[k].playerName;
-				FindChildGOByName(leaderboardClones[k], "trackTime").GetComponent<UILabel>().text = scores[k].trackTime;
-				FindChildGOByName(leaderboardClones[k], "trackPoints").GetComponent<UILabel>().text = scores[k].trackPoints + "";
-				FindChildGOByName(leaderboardClones[k], "createTime").GetComponent<UILabel>().text = scores[k].createTime;
-				FindChildGOByName(leaderboardClones[k], "flag").GetComponent<UISprite>().spriteName = scores[k].countryCode;
+				FindChildGOByName(leaderboardClones[i], "position").GetComponent<UILabel>().text = (startingPoint + i + 1) + "";
+				FindChildGOByName(leaderboardClones[i], "playerName").GetComponent<UILabel>().text = scores[i].playerName;
+				FindChildGOByName(leaderboardClones[i], "trackTime").GetComponent<UILabel>().text = scores[i].trackTime;
+				FindChildGOByName(leaderboardClones[i], "trackPoints").GetComponent<UILabel>().text = scores[i].trackPoints + "";
+				FindChildGOByName(leaderboardClones[i], "createTime").GetComponent<UILabel>().text = scores[i].createTime;
+				FindChildGOByName(leaderboardClones[i], "flag").GetComponent<UISprite>().spriteName = scores[i].countryCode;
 			}
-			leaderboardClones[k].SetActive(k < scores.Count);
+			leaderboardClones[i].SetActive(i < scores.Count);
 		}
 		leaderboardGrid.repositionNow = true;
 	}
 
-	/// <summary>
-	/// Turns the documents found into rows; clears loading on success and failure alike.
-	/// </summary>
+	// Turns the documents found into rows; clears loading on success and failure alike.
 	public class UnityLoadingCallBack : App42CallBack
 	{
 		MenuManager menu;
@@ -415,11 +443,11 @@ public partial class MenuManager : MonoBehaviour
 				score.selectedVehicle = (int)json["vehicle"];
 				score.countryCode = (string)json["countryCode"];
 				// Shown as the local scores show their date.
-				score.createTime = ((DateTime)json["createdOn"]).ToString("MM-dd-yyyy");
+				score.createTime = DateTime.Parse(document.GetCreatedAt(), System.Globalization.CultureInfo.InvariantCulture).ToString("MM-dd-yyyy");
 				scores.Add(score);
 			}
 			menu.loading = false;
-			if (menu.renderScores)
+			if(menu.renderScores)
 			{
 				menu.RenderListLeaderboard(scores);
 			}
@@ -428,17 +456,15 @@ public partial class MenuManager : MonoBehaviour
 		public void OnException(Exception e)
 		{
 			menu.loading = false;
-			if (menu.renderScores)
+			if(menu.renderScores)
 			{
 				menu.RenderListLeaderboard(new List<PlayerLocalScore>());
 			}
-			menu.ShowDialogPanel("\n\n" + e.Message, true);
+			Debug.LogError("LoadOnlineLeaderboard exception: " + e.Message);
 		}
 	}
 
-	/// <summary>
-	/// Clears saving on success and failure alike.
-	/// </summary>
+	// Clears saving on success and failure alike.
 	public class UnitySavingCallBack : App42CallBack
 	{
 		MenuManager menu;
@@ -451,7 +477,7 @@ public partial class MenuManager : MonoBehaviour
 		public void OnSuccess(object response)
 		{
 			menu.saving = false;
-			if (menu.renderScores)
+			if(menu.renderScores)
 			{
 				menu.ShowAndRenderLeaderboard();
 			}
@@ -460,7 +486,7 @@ public partial class MenuManager : MonoBehaviour
 		public void OnException(Exception e)
 		{
 			menu.saving = false;
-			menu.ShowDialogPanel("\n\n" + e.Message, true);
+			Debug.LogError("SaveOnlineLeaderboard exception: " + e.Message);
 		}
 	}
 }

@@ -76,6 +76,10 @@ public class OrbitCamera : MonoBehaviour {
 	#region Methods
 	
     void LateUpdate () {
+		if (isActive){
+			MoveToLocation();
+			return;
+		}
         // If the left mouse button is down, get the horizontal movement of the mouse
 		if (Input.GetMouseButton(0) && Input.touchCount==0 && press){
 
@@ -135,5 +139,34 @@ public class OrbitCamera : MonoBehaviour {
 			
 			Debug.DrawLine(this.transform.position,spawnPosition.transform.position);
 		}
+
+	// Moves the camera smoothly to the active location; on arrival the orbit goes on from that pose,
+	// within the location's pitch and distance limits.
+	void MoveToLocation(){
+		CameraLocation location = cameraLocations[activeLocation];
+		// A location is set by its angles, unless MenuManager stored a rotation in it.
+		Quaternion locationRotation = Quaternion.Euler(location.eulerAngles);
+		if (Quaternion.Dot(location.rotation, location.rotation) > 0f)
+			locationRotation = location.rotation;
+
+		transform.position = Vector3.Lerp(transform.position, location.position, Time.deltaTime / smoothTime);
+		transform.rotation = Quaternion.Slerp(transform.rotation, locationRotation, Time.deltaTime / smoothTime);
+		cameraOnPosition = Vector3.Distance(transform.position, location.position) < 0.05f && Quaternion.Angle(transform.rotation, locationRotation) < 0.5f;
+		if (!cameraOnPosition)
+			return;
+
+		transform.position = location.position;
+		transform.rotation = locationRotation;
+		pitch = locationRotation.eulerAngles.x;
+		if (pitch > 180f)
+			pitch -= 360f;
+		x = xSmooth = locationRotation.eulerAngles.y;
+		xVelocity = 0f;
+		distance = -Vector3.Dot(location.position, locationRotation * Vector3.forward);
+		minimumPitch = location.minimumPitch;
+		maximumPitch = location.maximumPitch;
+		minimumDistance = location.minimumDistance;
+		maximumDistance = location.maximumDistance;
+	}
     #endregion Methods
 }

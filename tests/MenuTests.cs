@@ -45,8 +45,11 @@ public class MenuTests : EngineTest
         Click("TimeAttackToggle");
         Assert.Equal(RaceMode.timeAttackRace, data.raceMode);
         Click("FreeRideToggle");
-        Assert.Equal("freeRide", PlayerPrefs.GetString("raceMode"));
-        Assert.Equal(RaceMode.freeRide, Make("Next start").AddComponent<PersistentData>().raceMode);
+        Escape();
+        Assert.True(Application.quitRequested);
+        Engine.Reset(prefsPath);
+        Menu();
+        Assert.Equal(RaceMode.freeRide, data.raceMode);
     }
 
     [Fact]
@@ -105,6 +108,68 @@ public class MenuTests : EngineTest
     }
 
     [Fact]
+    public void ACarColourOrVinylForSaleIsShownButTheRaceRunsWithWhatThePlayerOwns()
+    {
+        Menu();
+        Click("NextButton");
+        Click("BodyColorTab");
+        Click("ColorThumb1");
+        Escape();
+        Click("CarThumb1");
+        Click("WeightTab");
+        Click("NextButton");
+        Click("YesButton");
+        Assert.Equal(1, Application.loadedLevel);
+        Assert.Equal(0, data.selectedVehicle);
+        Assert.Equal(0, PlayerPrefs.GetInt("selectedVehicle", -1));
+        Assert.Equal(0, PlayerPrefs.GetInt("bodyColor0", -1));
+    }
+
+    [Fact]
+    public void BackClosesTheDialogThenStepsBackSoTheSameTabOpensAgain()
+    {
+        Menu();
+        Click("NextButton");
+        Click("BodyColorTab");
+        Click("ColorThumb1");
+        Click("NextButton");
+        Assert.True(menu.areYouSureButtons.activeSelf);
+        Escape();
+        Click("BuyButton");
+        Assert.True(menu.InAppPurchasePanel.activeSelf);
+        Assert.Null(Dialog());
+        Escape();
+        Escape();
+        Assert.Equal(MenuMode.carSelection, menu.mode);
+        Click("BodyColorTab");
+        Assert.Equal(MenuMode.bodyColorSelection, menu.mode);
+    }
+
+    [Fact]
+    public void NextMovesTheCameraToTheCarAndBackReturnsItWhileTheCarSettlesOnEachAngle()
+    {
+        Menu();
+        Engine.Run(100);
+        Transform camera = menu.pitchCamera.transform;
+        Vector3 start = camera.position;
+        Click("NextButton");
+        Assert.False(menu.pitchCamera.cameraOnPosition);
+        Engine.Run(60);
+        Near(menu.pitchCamera.cameraLocations[1].position, camera.position);
+        Near(60, camera.eulerAngles.y);
+        Assert.False(menu.pitchCamera.isActive);
+        while (!menu.pitchCamera.cameraLocations[1].carHasReachedPosition) Engine.Step();
+        Engine.Step();
+        Near(150, menu.currentVehicle.transform.eulerAngles.y, 1);
+
+        Escape();
+        Engine.Run(60);
+        Near(start, camera.position);
+        Engine.Run(10);
+        Near(start, camera.position);
+    }
+
+    [Fact]
     public void TheShowroomCarSettlesOnTheLocationAngleAndTurnsByDragUnlessStopped()
     {
         Menu();
@@ -119,7 +184,7 @@ public class MenuTests : EngineTest
         location.stopCarRotation = true;
         Engine.Run(200);
         Near(30, car.transform.eulerAngles.y, 0.6f);
-        menu.gameObject.SendMessage("OnRotatePress");
+        GameObject.Find("RotateButton").SendMessage("OnPress", true, SendMessageOptions.RequireReceiver);
         Input.SetMouseButton(0, true);
         Input.SetAxis("Mouse X", 2);
         Engine.Step();
@@ -241,12 +306,6 @@ public class MenuTests : EngineTest
     public void OnlineScoresAreListedForTheTrackByCountryOrderedAndPaged()
     {
         Menu();
-        Click("LeaderboardButton");
-        Assert.Empty(Rows());
-        Assert.False(menu.loading);
-        Escape();
-        Escape();
-
         string[] countries = { "DE", "FR", "DE", "DE", "FR", "DE" };
         for (int i = 0; i < countries.Length; i++) Score("P" + i, "01:00:0" + i, 100 * i, countries[i]);
         menu.indexLead = 1;
@@ -264,6 +323,24 @@ public class MenuTests : EngineTest
     }
 
     [Fact]
+    public void TheLeaderboardPanelShowsTheTrackAndItsRowsAndBackClosesIt()
+    {
+        Menu();
+        Click("LeaderboardButton");
+        Assert.Empty(Rows());
+        Assert.False(menu.loading);
+        Escape();
+        Score("Ann", "01:10:00", 900, "DE");
+        Click("LeaderboardButton");
+        Assert.Equal("Harbour", menu.TrackNameLeaderboardLabel.text);
+        Assert.Equal(new string[] { "Ann 01:10:00 900" }, Rows());
+        Assert.Equal(DateTime.Now.ToString("MM-dd-yyyy"), menu.leaderboardClones[0].transform.GetComponentsInChildren<UILabel>(false)[4].text);
+        Escape();
+        Assert.False(menu.LeaderboardPanel.activeSelf || menu.leaderboardClones[0].activeSelf);
+        Assert.Equal(MenuMode.trackSelection, menu.mode);
+    }
+
+    [Fact]
     public void BothCallbacksClearTheirFlagOnFailure()
     {
         Menu();
@@ -271,6 +348,6 @@ public class MenuTests : EngineTest
         new MenuManager.UnityLoadingCallBack(menu).OnException(new Exception("offline"));
         new MenuManager.UnitySavingCallBack(menu).OnException(new Exception("offline"));
         Assert.False(menu.loading || menu.saving);
-        Assert.Contains("offline", Dialog());
+        Assert.Null(Dialog());
     }
 }

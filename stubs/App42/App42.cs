@@ -112,8 +112,11 @@ namespace com.shephertz.app42.paas.sdk.csharp.storage
         public class JSONDocument
         {
             string json;
-            public JSONDocument(string json) { this.json = json; }
+            string createdAt;
+            public JSONDocument(string json, string createdAt) { this.json = json; this.createdAt = createdAt; }
             public string GetJsonDoc() { return json; }
+            // When the server stored the document, as an ISO 8601 time in UTC.
+            public string GetCreatedAt() { return createdAt; }
         }
 
         List<JSONDocument> docs = new List<JSONDocument>();
@@ -124,33 +127,32 @@ namespace com.shephertz.app42.paas.sdk.csharp.storage
     public class StorageService
     {
         // The server's collections, by database and collection name.
-        static Dictionary<string, List<JObject>> collections = new Dictionary<string, List<JObject>>();
+        static Dictionary<string, List<Storage.JSONDocument>> collections = new Dictionary<string, List<Storage.JSONDocument>>();
 
-        static List<JObject> Collection(string db, string collection)
+        static List<Storage.JSONDocument> Collection(string db, string collection)
         {
-            List<JObject> docs;
-            if (!collections.TryGetValue(db + "/" + collection, out docs)) collections[db + "/" + collection] = docs = new List<JObject>();
+            List<Storage.JSONDocument> docs;
+            if (!collections.TryGetValue(db + "/" + collection, out docs)) collections[db + "/" + collection] = docs = new List<Storage.JSONDocument>();
             return docs;
         }
 
         public void InsertJSONDocument(string db, string collection, Dictionary<string, object> json, App42CallBack callBack)
         {
-            JObject doc = JObject.FromObject(json);
-            doc["createdOn"] = DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'");
+            Storage.JSONDocument doc = new Storage.JSONDocument(JObject.FromObject(json).ToString(), DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'"));
             Collection(db, collection).Add(doc);
-            Storage answer = new Storage(new List<Storage.JSONDocument> { new Storage.JSONDocument(doc.ToString()) });
+            Storage answer = new Storage(new List<Storage.JSONDocument> { doc });
             App42Dispatcher.Answer(delegate { callBack.OnSuccess(answer); });
         }
 
         public void FindDocsWithQueryPagingOrderBy(string db, string collection, Query query, int max, int offset, string orderByKey, OrderByType type, App42CallBack callBack)
         {
-            List<JObject> found = Collection(db, collection).Where(d => query.Matches(d)).ToList();
-            found.Sort(delegate (JObject x, JObject y)
+            List<Storage.JSONDocument> found = Collection(db, collection).Where(d => query.Matches(JObject.Parse(d.GetJsonDoc()))).ToList();
+            found.Sort(delegate (Storage.JSONDocument x, Storage.JSONDocument y)
             {
-                int order = Compare(x[orderByKey], y[orderByKey]);
+                int order = Compare(JObject.Parse(x.GetJsonDoc())[orderByKey], JObject.Parse(y.GetJsonDoc())[orderByKey]);
                 return type == OrderByType.ASCENDING ? order : -order;
             });
-            List<Storage.JSONDocument> page = found.Skip(offset).Take(max).Select(d => new Storage.JSONDocument(d.ToString())).ToList();
+            List<Storage.JSONDocument> page = found.Skip(offset).Take(max).ToList();
             if (page.Count == 0)
                 App42Dispatcher.Answer(delegate { callBack.OnException(new App42Exception("No document found in " + collection + " for the query")); });
             else

@@ -118,10 +118,17 @@ public class UIScrollView : MonoBehaviour
 
 public class UIButtonMessage : MonoBehaviour
 {
+    public enum Trigger { OnClick, OnPress, OnRelease }
+
     public GameObject target;
     public string functionName;
+    public Trigger trigger = Trigger.OnClick;
 
-    void OnClick()
+    void OnClick() { if (trigger == Trigger.OnClick) Send(); }
+    // NGUI sends OnPress(true) when the widget is pressed and OnPress(false) when it is let go.
+    void OnPress(bool isPressed) { if (trigger == (isPressed ? Trigger.OnPress : Trigger.OnRelease)) Send(); }
+
+    void Send()
     {
         if (enabled) (target != null ? target : gameObject).SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
     }

@@ -72,7 +72,8 @@ namespace UnityEngine
         public static int loadedLevel { get; private set; }
         static int levelToLoad = -1;
 
-        public static void Quit() { quitRequested = true; }
+        // As Unity does when the game quits, what PlayerPrefs hold is written.
+        public static void Quit() { PlayerPrefs.Save(); quitRequested = true; }
         public static void OpenURL(string url) { openedURLs.Add(url); }
         // As in Unity, the level loads at the end of the frame.
         public static void LoadLevel(int index) { levelToLoad = index; }
