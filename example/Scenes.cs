@@ -329,7 +329,10 @@ public static class Scenes
         GameObject car = Make("Car", null);
         CarDynamics dynamics = car.AddComponent<CarDynamics>();
         dynamics.axles.frontAxle.wheels = new Wheel[] { Make("WheelFL", car.transform).AddComponent<Wheel>(), Make("WheelFR", car.transform).AddComponent<Wheel>() };
-        car.AddComponent<Drivetrain>();
+        // The engine idles in first gear.
+        Drivetrain drivetrain = car.AddComponent<Drivetrain>();
+        drivetrain.rpm = 800;
+        drivetrain.gear = 1;
         car.AddComponent<Arcader>();
         car.AddComponent<CarCameras>();
         car.AddComponent<PointsManager>();
@@ -354,6 +357,8 @@ public static class Scenes
         screen.introSequence.Duration = 2f;
         GameObject raceUI = screen.raceUI = Make("RaceUI", ui);
         screen.pauseMenu = Make("PauseMenu", ui);
+        Label("PauseLabel", screen.pauseMenu.transform).text = "Paused";
+        Button("ResumeButton", screen.pauseMenu.transform, race.gameObject, "DisablePauseMode");
         screen.pauseMenu.SetActive(false);
         screen.speedLabel = Make("SpeedLabel", raceUI.transform).AddComponent<UILabel>();
         screen.RPM_Label = Make("RPMLabel", raceUI.transform).AddComponent<UILabel>();

@@ -141,10 +141,7 @@ public class PersistentData : MonoBehaviour
 
 	void Start()
 	{
-		// Stand-in for the geo-location service, a server the game can't have here: the country
-		// comes from this machine's region setting.
-		string region = System.Globalization.RegionInfo.CurrentRegion.TwoLetterISORegionName;
-		countryDetection.countryCode = region == "IV" ? string.Empty : region;
+		countryDetection.countryCode = GeoLocation.GetCountryCode();
 		countryDetection.done = true;
 	}
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Holds the player's car and pauses the race.
+/// Holds the player's car and pauses the race, showing the race screen's pause menu.
 /// </summary>
 public class RaceManager : MonoBehaviour
 {
@@ -9,8 +9,11 @@ public class RaceManager : MonoBehaviour
     // The player's vehicle, as selected in the menu.
     public int indexC;
 
+    private UIManager uiManager;
+
     void Awake()
     {
+        uiManager = FindObjectOfType(typeof(UIManager)) as UIManager;
         PersistentData persistentData = FindObjectOfType(typeof(PersistentData)) as PersistentData;
         if (persistentData != null)
         {
@@ -25,11 +28,13 @@ public class RaceManager : MonoBehaviour
     {
         Time.timeScale = 0f;
         AudioListener.pause = true;
+        uiManager.pauseMenu.SetActive(true);
     }
 
     public void DisablePauseMode()
     {
         Time.timeScale = 1f;
         AudioListener.pause = false;
+        uiManager.pauseMenu.SetActive(false);
     }
 }

@@ -61,9 +61,31 @@ public class RaceScreenTests : EngineTest
         Assert.Equal(screen.speedLabel, car.GetComponent<NGUIDashBoard>().speedLabel);
         Assert.Equal("0 km/h", screen.speedLabel.text);
         screen.throttleSlider.value = 0.6f;
+        Assert.Equal(0.6f, Controller().NGUIThrottleInput);
+        Assert.Equal(2, car.GetComponent<CarDynamics>().tireType);
+    }
+
+    [Fact]
+    public void TheDashboardShowsTheCarsSpeedInTheChosenUnitItsRevsAndGear()
+    {
+        Race(false);
         Engine.Step();
-        Assert.Equal(0.6f, Controller().throttle);
-        Assert.Equal("Tire2", car.GetComponentInChildren<Wheel>().tires);
+        Drivetrain drivetrain = car.GetComponent<Drivetrain>();
+        drivetrain.rpm = 5000;
+        drivetrain.gear = 3;
+        car.transform.Translate(0, 0, 0.5f);
+        Engine.Step();
+        Assert.Equal("108 km/h", screen.speedLabel.text);
+        Assert.Equal("5000", screen.RPM_Label.text);
+        Near(360 - 150, screen.RPM_Needle.localEulerAngles.z);
+        Assert.Equal("3", screen.gearLabel.text);
+
+        NGUIDashBoard dashBoard = car.GetComponent<NGUIDashBoard>();
+        dashBoard.speedUnit = NGUIDashBoard.Unit.mph;
+        dashBoard.SetUnit();
+        car.transform.Translate(0, 0, 0.5f);
+        Engine.Step();
+        Assert.Equal("67 mph", screen.speedLabel.text);
     }
 
     [Fact]
@@ -116,20 +138,24 @@ public class RaceScreenTests : EngineTest
     }
 
     [Fact]
-    public void EscapePausesOnlyOnceTheRaceHasStarted()
+    public void EscapePausesWithTheMenuOnlyOnceTheRaceHasStartedAndResumeEndsThePause()
     {
         Race(true);
         Engine.Step();
         Input.SetKey(KeyCode.Escape, true);
         Engine.Step();
         Assert.Equal(1f, Time.timeScale);
+        Assert.False(screen.pauseMenu.activeSelf);
         Input.SetKey(KeyCode.Escape, false);
         Input.SetMouseButton(0, true);
         Engine.Step();
         Input.SetKey(KeyCode.Escape, true);
         Engine.Step();
         Assert.Equal(0f, Time.timeScale);
-        Assert.True(AudioListener.pause);
+        Assert.True(AudioListener.pause && screen.pauseMenu.activeSelf);
+        GameObject.Find("ResumeButton").SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(AudioListener.pause || screen.pauseMenu.activeSelf);
     }
 
     [Fact]

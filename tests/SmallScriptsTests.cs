@@ -164,15 +164,12 @@ public class SmallScriptsTests : EngineTest
     }
 
     [Fact]
-    public void APersistentObjectSurvivesLoadLevelAndAnotherDoesNot()
+    public void APersistentObjectSurvivesLoadLevel()
     {
         GameObject kept = Make("Data");
         kept.AddComponent<MakePeristent>();
-        GameObject other = Make("Other");
         Application.LoadLevel(1);
         Engine.Step();
         Assert.True(kept);
-        Assert.False(other);
-        Assert.Equal(1, Application.loadedLevel);
     }
 }

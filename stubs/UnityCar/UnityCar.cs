@@ -1,5 +1,6 @@
 // Stand-in for the vehicle-physics package (CarDynamics and its kin), which no registry serves:
-// the members the game sets and reads, with no physics.
+// the members the game sets and reads, with no physics. The car's speed comes from how far the host
+// moved it in the frame; its revs and gear are plain values that the host sets.
 using UnityEngine;
 
 public class Wheel : MonoBehaviour
@@ -32,10 +33,20 @@ public class CarDynamics : MonoBehaviour
     public float frontRearWeightRepartition = 0.5f;
     public int tireType;
     public string tireSuffix = "";
+    // Metres a second.
+    public float speed;
+    Vector3 lastPosition;
 
     void Awake()
     {
         if (carController == null) carController = GetComponent<CarController>();
+        lastPosition = transform.position;
+    }
+
+    void FixedUpdate()
+    {
+        if (Time.deltaTime > 0f) speed = Vector3.Distance(transform.position, lastPosition) / Time.deltaTime;
+        lastPosition = transform.position;
     }
 
     // Puts the tyre type, with its suffix, on every wheel.
@@ -46,7 +57,12 @@ public class CarDynamics : MonoBehaviour
     }
 }
 
-public class Drivetrain : MonoBehaviour { public bool automatic = true; }
+public class Drivetrain : MonoBehaviour
+{
+    public bool automatic = true;
+    public float rpm;
+    public int gear;
+}
 
 public class Arcader : MonoBehaviour
 {
