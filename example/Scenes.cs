@@ -376,6 +376,10 @@ public static class Scenes
         screen.throttleSlider = Make("ThrottleSlider", screen.sliderControls.transform).AddComponent<UISlider>();
         screen.throttleSlider.value = 0;
         screen.throttleSlider.gameObject.AddComponent<ThrottleSliderController>();
+        UIButtonMessage sliderRelease = screen.throttleSlider.gameObject.AddComponent<UIButtonMessage>();
+        sliderRelease.target = screen.throttleSlider.gameObject;
+        sliderRelease.functionName = "SliderRelease";
+        sliderRelease.trigger = UIButtonMessage.Trigger.OnRelease;
     }
 
     // The throttle slider as a finger would drag it.
