@@ -70,20 +70,23 @@ public static class Scenes
     static GameObject Button(string name, Transform parent, GameObject target, string function)
     {
         GameObject go = Make(name, parent);
-        UIButtonMessage message = go.AddComponent<UIButtonMessage>();
-        message.target = target;
-        message.functionName = function;
+        Message(go, target, function, UIButtonMessage.Trigger.OnClick);
         return go;
     }
     // A widget that sends one message when pressed and another when let go.
     static void PressButton(string name, Transform parent, GameObject target, string pressFunction, string releaseFunction)
     {
-        GameObject go = Button(name, parent, target, pressFunction);
-        go.GetComponent<UIButtonMessage>().trigger = UIButtonMessage.Trigger.OnPress;
-        UIButtonMessage release = go.AddComponent<UIButtonMessage>();
-        release.target = target;
-        release.functionName = releaseFunction;
-        release.trigger = UIButtonMessage.Trigger.OnRelease;
+        GameObject go = Make(name, parent);
+        Message(go, target, pressFunction, UIButtonMessage.Trigger.OnPress);
+        Message(go, target, releaseFunction, UIButtonMessage.Trigger.OnRelease);
+    }
+    // The NGUI message the widget sends to target on trigger.
+    static void Message(GameObject widget, GameObject target, string function, UIButtonMessage.Trigger trigger)
+    {
+        UIButtonMessage message = widget.AddComponent<UIButtonMessage>();
+        message.target = target;
+        message.functionName = function;
+        message.trigger = trigger;
     }
     static UIToggle Toggle(string name, Transform parent, int group, EventDelegate.Callback handler)
     {
@@ -265,9 +268,7 @@ public static class Scenes
         Make("Speaker", audio.backgroundMusicTitle.transform).AddComponent<UISprite>().spriteName = "speaker";
         EventDelegate.Add(options.musicVolumeSld.onChange, audio.OnSliderMusicVolumeChange);
         EventDelegate.Add(options.soundsVolumeSld.onChange, audio.OnSliderSoundsVolumeChange);
-        UIButtonMessage cancel = Make("CancelButton", options.transform).AddComponent<UIButtonMessage>();
-        cancel.target = go;
-        cancel.functionName = "OnCancelVolumeChange";
+        Button("CancelButton", options.transform, go, "OnCancelVolumeChange");
     }
 
     static void Particles(string name, ParticleColorChanger.ParticleType type, Vector3 position)
@@ -376,10 +377,7 @@ public static class Scenes
         screen.throttleSlider = Make("ThrottleSlider", screen.sliderControls.transform).AddComponent<UISlider>();
         screen.throttleSlider.value = 0;
         screen.throttleSlider.gameObject.AddComponent<ThrottleSliderController>();
-        UIButtonMessage sliderRelease = screen.throttleSlider.gameObject.AddComponent<UIButtonMessage>();
-        sliderRelease.target = screen.throttleSlider.gameObject;
-        sliderRelease.functionName = "SliderRelease";
-        sliderRelease.trigger = UIButtonMessage.Trigger.OnRelease;
+        Message(screen.throttleSlider.gameObject, screen.throttleSlider.gameObject, "SliderRelease", UIButtonMessage.Trigger.OnRelease);
     }
 
     // The throttle slider as a finger would drag it.
