@@ -83,7 +83,7 @@ public class MaskMapManager: MonoBehaviour {
         Vector3 mapPos = new Vector3(Xpos, Zpos, 0);
 
         //locate object localy and assign to position marker
-        miniMap.localPosition = (carPositionMarker.localPosition - mapPos);
+        miniMap.localPosition = (Vector3.zero - mapPos);
         // The root pivots on the marker, so turning by the car's heading spins the map around the
         // car.
         miniMapRoot.transform.localPosition = carPositionMarker.localPosition;

@@ -969,8 +969,8 @@ public partial class MenuManager : MonoBehaviour
 	{		
 		Debug.Log("saving=" + saving);
 		
-		// The same single-flight rule applies to saving; saving is expected to be cleared by the
-		// saving callback, not in this method.
+		// The same single-flight rule applies to saving; saving is cleared by the saving callback,
+		// or here when the request can't be made.
 		if(saving)
 		{
 			return;
@@ -1014,6 +1014,7 @@ public partial class MenuManager : MonoBehaviour
 		}
 		catch (com.shephertz.app42.paas.sdk.csharp.App42Exception ex)
         {            
+			saving = false;
 			Debug.LogError("SaveOnlineLeaderboard exception: " + ex.Message);
         }						
 	}

@@ -67,8 +67,8 @@ public class RaceAudioManager : MonoBehaviour
 	private int nextRandomIndex;
 
 	/// <summary>
-	/// Each effect gets its own child GameObject named after the clip. With ignoreListenerVolume
-	/// set, the sounds slider (AudioListener.volume) does not change these sources.
+	/// Each effect gets its own child GameObject named after the clip. The sounds slider
+	/// (AudioListener.volume) sets their volume, as ignoreListenerVolume stays off.
 	/// </summary>
 	AudioSource CreateAudioSource(AudioClip clip, bool loop, bool playImmediately, float volume, float pitch, Vector3 position)	
 	{
@@ -84,7 +84,7 @@ public class RaceAudioManager : MonoBehaviour
 		go.audio.pitch = pitch;
 		go.audio.playOnAwake = false;
 		go.audio.loop = loop;
-		go.audio.ignoreListenerVolume = true;
+		go.audio.ignoreListenerVolume = false;
 
 		if (playImmediately)
 		{
@@ -178,7 +178,7 @@ public class RaceAudioManager : MonoBehaviour
 		{
 			// With more than one track, redraws until the index differs from the last one, so a
 			// track never plays twice in a row. With one track, index 0 is kept.
-			nextRandomIndex= randomIndex;
+			nextRandomIndex= backgroundMusics.Length > 1 ? randomIndex : 0;
 
 			if (backgroundMusics.Length > 1)
 			{
@@ -200,7 +200,7 @@ public class RaceAudioManager : MonoBehaviour
 		}
 		else
 		{
-			// Sequential mode plays tracks in array order; i counts how many have started.
+			// Sequential mode plays tracks in array order; i is the index of the next track.
 			musicIndex=i;
 		}
 
@@ -249,13 +249,12 @@ public class RaceAudioManager : MonoBehaviour
 				if (!backgroundMusicSource.isPlaying)
 				{
 
-					// In sequential mode the list has run out. Looping sets i to the last index
-					// and plays that track again, rather than starting over at the first one.
+					// The list has run out. Looping starts over at the first track.
 					if (i==backgroundMusics.Length)
 					{
 					    if (loopBackgroundMusic)
 					    {
-							i = backgroundMusics.Length - 1;
+							i = 0;
 						
 							PlayMusic();
 					    }

@@ -48,7 +48,7 @@ public class SparkManager : MonoBehaviour {
         // Contacts in between light neither side.
         Vector3 localCollisionPoint = transform.InverseTransformPoint(collInfo.contacts[0].point);
 
-        if (localCollisionPoint.x > 0.5f)
+        if (localCollisionPoint.x > 0.5f && collInfo.collider.sharedMaterial == wallMaterial)
         {
             rightSparklesOn = true;
         }

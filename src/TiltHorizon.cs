@@ -29,7 +29,6 @@ public class TiltHorizon : MonoBehaviour
         float b = Mathf.Lerp(a * a, Mathf.Abs(a), linearity) * Mathf.Sign(a);
 
         currentTilt = Mathf.SmoothDamp(currentTilt, b, ref tiltVelocity, smooth);
-        // Uses the raw b; the smoothed currentTilt is not applied.
-        myTransform.rotation = myTransform.rotation * Quaternion.Euler(0f, 0f, b * tiltSensivity);
+        myTransform.rotation = myTransform.rotation * Quaternion.Euler(0f, 0f, currentTilt * tiltSensivity);
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 
@@ -24,7 +25,7 @@ internal class XMLParser
     public XMLParser() { }
 
     /// <summary>
-    /// Returns the system tag's attributes first, followed by one table for each self-closing body
+    /// Returns the system tag's attributes first, followed by one table for each body
     /// tag, in order.
     /// </summary>
     public Hashtable[] ParseString(string aXMLString)
@@ -52,7 +53,7 @@ internal class XMLParser
 
     /// <summary>
     /// Only the first '&gt;' in the string is used, so the tag must come before any other '&gt;'.
-    /// Values must be quoted and contain no spaces.
+    /// Values must be quoted and contain no spaces; spaces around '=' are dropped.
     /// </summary>
     private Hashtable GetElementAttributes(string aXMLString, string aElementName)
     {
@@ -67,9 +68,10 @@ internal class XMLParser
             int dAttributesLength = dCloseTagIndex - dAttributesStart;
 
             string dAttributesString = aXMLString.Substring(dAttributesStart, dAttributesLength);
-            dAttributesString = dAttributesString.Trim();
+            dAttributesString = dAttributesString.Trim().TrimEnd("/"[0]);
+            dAttributesString = Regex.Replace(dAttributesString, " *= *", "=");
 
-            string[] dAttributePairs = dAttributesString.Split(" "[0]);
+            string[] dAttributePairs = dAttributesString.Split(new char[] { " "[0] }, StringSplitOptions.RemoveEmptyEntries);
             for (int i = 0; i < dAttributePairs.Length; i++)
             {
                 string pair = dAttributePairs[i].ToString();
@@ -95,11 +97,18 @@ internal class XMLParser
     private string RemoveBodyTag(string aXMLString)
     {
         int dOpenTagIndex = aXMLString.IndexOf("<body ");
-        // Assumes each body tag is self-closing. The text up to and including its '/>' is dropped.
+        // The text up to and including the tag's '/>', or its '</body>' when it isn't self-closing,
+        // is dropped.
         int dCloseTagIndex = aXMLString.IndexOf("/>");
+        string dCloseTag = "/>";
+        if (aXMLString.IndexOf(">") != dCloseTagIndex + 1)
+        {
+            dCloseTag = "</body>";
+            dCloseTagIndex = aXMLString.IndexOf(dCloseTag);
+        }
         if (dOpenTagIndex > -1 && dCloseTagIndex > dOpenTagIndex)
         {
-            int dTagStart = dCloseTagIndex + 2;
+            int dTagStart = dCloseTagIndex + dCloseTag.Length;
             aXMLString = aXMLString.Substring(dTagStart);
         }
 

@@ -44,7 +44,7 @@ public class MinimapAndCameraTests : EngineTest
         Engine.Step();
 
         Near(new Vector3(10, 20, 0), carMarker.transform.localPosition);
-        Near(new Vector3(10 - 100, 20 + 50, 0), map.transform.localPosition);
+        Near(new Vector3(-100, 50, 0), map.transform.localPosition);
         Transform root = map.transform.parent;
         Assert.Equal("miniMapRoot", root.name);
         Near(new Vector3(10, 20, 0), root.localPosition);

@@ -208,6 +208,12 @@ public class OptionsAndAudioTests : EngineTest
         List<string> changes = Songs(audio, 40);
         Assert.True(changes.Count >= 19, string.Join(",", changes));
         Assert.Equal(audio.musicIndex, data.randomIndex);
+
+        Engine.Reset(prefsPath);
+        audio = Audio(true, false, 1);
+        data.randomIndex = 1;
+        audio.gameObject.SendMessage("Awake");
+        Assert.Equal(new string[] { "Song_0" }, Songs(audio, 4).ToArray());
     }
 
     [Fact]
@@ -227,6 +233,7 @@ public class OptionsAndAudioTests : EngineTest
         slider.value = 0.25f;
         Assert.Equal(0.2f, audio.backgroundMusicSource.volume);
         Assert.Equal(0.25f, AudioListener.volume);
+        Assert.False(audio.raceStartSource.ignoreListenerVolume);
         audio.OnCancelVolumeChange();
         Assert.Equal(0.4f, audio.backgroundMusicSource.volume);
         Assert.Equal(0.7f, AudioListener.volume);

@@ -8,6 +8,7 @@ public class SmallScriptsTests : EngineTest
     public void TiltHorizonRollsWithTheDevicesTiltAndNotWhilePaused()
     {
         TiltHorizon tilt = Make("Camera").AddComponent<TiltHorizon>();
+        tilt.smooth = 0;
         Input.acceleration = new Vector3(0.5f, 0, 0);
         Engine.Run(3);
         Near(360 - 3 * 0.8f, tilt.transform.eulerAngles.z);
@@ -146,6 +147,12 @@ public class SmallScriptsTests : EngineTest
         Assert.Equal("drift", tables[0]["name"]);
         Assert.Equal("2", tables[0]["v"]);
         Assert.Equal("1", tables[1]["id"]);
+        Assert.Equal("2", tables[2]["id"]);
+        Assert.Equal("gt", tables[2]["car"]);
+
+        xml = "<system name=\"drift\"><body id=\"1\"></body><body id = \"2\"  car=\"gt\"/></system>";
+        tables = new XMLParser().ParseString(xml);
+        Assert.Equal(3, tables.Length);
         Assert.Equal("2", tables[2]["id"]);
         Assert.Equal("gt", tables[2]["car"]);
     }
