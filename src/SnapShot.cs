@@ -159,10 +159,10 @@ public class SnapShot
         }
 
         //Read car values
-        int numberOfRoomValues = br.ReadInt32();
+        int numberOfCarValues = br.ReadInt32();
         snapShot.carValues = new List<CarValue>();
 
-        for (int i = 0; i < numberOfRoomValues; i++)
+        for (int i = 0; i < numberOfCarValues; i++)
         {
             CarValue value = new CarValue();
             value.rpm = br.ReadSingle();
