@@ -23,12 +23,12 @@ public class TiltHorizon : MonoBehaviour
     {
         // Skipped while the game is paused, when deltaTime is 0.
         if (Time.deltaTime == 0) return;
-        float a = -Input.acceleration.x;
-        // Blends a squared response with a linear one. Example: a=0.5 with linearity 0.6 gives
+        float tilt = -Input.acceleration.x;
+        // Blends a squared response with a linear one. Example: tilt=0.5 with linearity 0.6 gives
         // lerp(0.25, 0.5, 0.6)=0.4.
-        float b = Mathf.Lerp(a * a, Mathf.Abs(a), linearity) * Mathf.Sign(a);
+        float targetTilt = Mathf.Lerp(tilt * tilt, Mathf.Abs(tilt), linearity) * Mathf.Sign(tilt);
 
-        currentTilt = Mathf.SmoothDamp(currentTilt, b, ref tiltVelocity, smooth);
+        currentTilt = Mathf.SmoothDamp(currentTilt, targetTilt, ref tiltVelocity, smooth);
         myTransform.rotation = myTransform.rotation * Quaternion.Euler(0f, 0f, currentTilt * tiltSensivity);
     }
 }
