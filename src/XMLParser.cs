@@ -74,14 +74,14 @@ internal class XMLParser
             string[] dAttributePairs = dAttributesString.Split(new char[] { " "[0] }, StringSplitOptions.RemoveEmptyEntries);
             for (int i = 0; i < dAttributePairs.Length; i++)
             {
-                string pair = dAttributePairs[i].ToString();
+                string pair = dAttributePairs[i];
 
                 if (pair != "/")
                 {
                     string[] dAttributePair = pair.Split("="[0]);
 
-                    string dAttributeName = dAttributePair[0].ToString();
-                    string dAttributeValue = dAttributePair[1].ToString();
+                    string dAttributeName = dAttributePair[0];
+                    string dAttributeValue = dAttributePair[1];
 
                     // Strips the surrounding quote characters.
                     dAttributes[dAttributeName] = dAttributeValue.Substring(1, dAttributeValue.Length - 2);
