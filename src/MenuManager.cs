@@ -944,8 +944,7 @@ public partial class MenuManager : MonoBehaviour
 		if(countryCode != string.Empty)
 		{			
 			com.shephertz.app42.paas.sdk.csharp.storage.Query q2 = QueryBuilder.Build("countryCode", countryCode, Operator.EQUALS);			
-			com.shephertz.app42.paas.sdk.csharp.storage.Query q3 = QueryBuilder.CompoundOperator(q1,Operator.AND, q2);
-			query = q3;
+			query = QueryBuilder.CompoundOperator(q1,Operator.AND, q2);
 		}
 		else
 		{				
