@@ -66,7 +66,7 @@ public class OptionsManager : MonoBehaviour
         totalMemory = SystemInfo.systemMemorySize + SystemInfo.graphicsMemorySize;
         // Options load only when a PersistentData exists. Load, Save and Update all dereference
         // it, so calling them without one fails.
-        persistentData = FindObjectOfType(typeof(PersistentData)) as PersistentData; ;
+        persistentData = FindObjectOfType(typeof(PersistentData)) as PersistentData;
         bloom = Camera.main.gameObject.GetComponent<Kino.Bloom>();
         vignetting = Camera.main.gameObject.GetComponent<Vignetting>();
         qualityAdaption = GetComponent<QualityAdaption>();

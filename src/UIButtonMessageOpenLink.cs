@@ -54,7 +54,7 @@ public class UIButtonMessageOpenLink : MonoBehaviour
 
     void OnClick()
     {
-        if (enabled && trigger == Trigger.OnClick) { Send(); };
+        if (enabled && trigger == Trigger.OnClick) { Send(); }
     }
 
     void OnDoubleClick()
